@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.IO;
+using ABB.Robotics.RobotStudio;
+using ABB.Robotics.RobotStudio.Environment;
+using ABB.Robotics.RobotStudio.Project;
+using ABB.Robotics.RobotStudio.Stations;
+using ValleTia.StationLogic;
+using System.Windows.Forms;
+using ABB.Robotics.RobotStudio.Selection;
+
+namespace ValleTia.ElementCommands
+{
+    class MoveTaskContentCommandHandler
+    {
+        [PredefinedCommandHandlerMethod]
+        public static void Register()
+        {
+            {
+                CommandBarButtonGroup group = CommandBarButtonGroup.FromID("MoveTaskContentList");
+                group.ExecuteCommand += cmdCopyMoveTaskContent_ExecuteCommand;
+                group.DisplayCommandGroup += cmdCopyMoveTaskContent_DisplayCommandGroup;
+            }
+            {
+                CommandBarButtonGroup group = CommandBarButtonGroup.FromID("CopyTaskContentList");
+                group.ExecuteCommand += cmdCopyMoveTaskContent_ExecuteCommand;
+                group.DisplayCommandGroup += cmdCopyMoveTaskContent_DisplayCommandGroup;
+            }
+        }
+
+        internal static void LogIfDifferentMechanismModel(RsTask task1, RsTask task2)
+        {
+            if (MoveElementServices.CheckIfSameMechanismModel(task1, task2))
+            {
+                return;
+            }
+            Logger.AddMessage(new LogMessage(ElementCommands.MOVE_TASKDATA_DIFFERENT_MECHMODEL, LogMessageSeverity.Warning));
+        }
+
+        private static void cmdCopyMoveTaskContent_DisplayCommandGroup(object sender, DisplayCommandGroupEventArgs e)
+        {
+            Station station = Station.ActiveStation;
+            if (station == null)
+            {
+                return;
+            }
+
+            RsTask destTask = SelectedObjects.SingleSelectedObject as RsTask;
+            if (destTask == null)
+            {
+                return;
+            }
+
+            List<RsTask> tasks = MoveElementServices.GetTasksFromStationAndControllers(station, true);
+
+            foreach (var task in tasks)
+            {
+                if (task != destTask && ElementCommandServices.IsTaskMoreOrLessEmpty(task))
+                {
+                    string path = task.Mechanism != null ? task.Mechanism.Name : string.Empty;
+                    e.AddItem(path + "/" + task.Name, task);
+                }
+            }
+        }
+
+        private static void cmdCopyMoveTaskContent_ExecuteCommand(object sender, CommandGroupExecuteCommandEventArgs e)
+        {
+            Station station = Station.ActiveStation;
+            RsTask sourceTask = e.Tag as RsTask;
+            if (station == null)
+            {
+                return;
+            }
+            if (sourceTask == null)
+            {
+                return;
+            }
+
+            RsTask destTask = SelectedObjects.SingleSelectedObject as RsTask;
+            if (destTask == null)
+            {
+                return;
+            }
+
+            bool copy;
+            switch (((CommandBarButtonGroup)sender).Id)
+            {
+                case "MoveTaskContentList":
+                    copy = false;
+                    break;
+                case "CopyTaskContentList":
+                    copy = true;
+                    break;
+                default:
+                    return;
+            }
+
+            string title = copy ? ElementCommands.CMD_COPY_TASK_CONTENT : ElementCommands.CMD_MOVE_TASK_CONTENT;
+
+            List<string> missingInstructionDescriptions = ElementCommandServices.FindMissingInstructionDescriptions(destTask, sourceTask);
+            if (missingInstructionDescriptions.Count > 0)
+            {
+                DialogResult missingInstructionResult = MessageBox.Show(ElementCommands.MOVE_TASKDATA_INSTRUCTIONDESCRIPTIONS_MISSING, title, MessageBoxButtons.OK);
+                return;
+            }
+
+            UndoContext.CurrentUndoStepName = title;
+            try
+            {
+                InterTaskTranslation movetype = InterTaskTranslation.keep;
+
+                string taskControllerName;
+                RsIrc5Controller taskController = destTask.Parent as RsIrc5Controller;
+                if (taskController != null)
+                {
+                    taskControllerName = Path.GetFileName(taskController.SystemPath);
+                }
+                else
+                {
+                    taskControllerName = destTask.Parent.Name;
+                }
+                string question = string.Format(ElementCommands.MOVE_TASKDATA_QUESTION_REPOSITION_TOOLWOBJ, taskControllerName, destTask.Name);
+                DialogResult repositionToolsWobjsResult = MessageBox.Show(question, title, MessageBoxButtons.YesNo);
+                if (repositionToolsWobjsResult == DialogResult.Yes)
+                {
+                    movetype = InterTaskTranslation.wobj;
+                }
+
+                if (copy)
+                {
+                    ElementServices.CopyTaskContent(destTask, sourceTask, movetype);
+                }
+                else
+                {
+                    ElementServices.MoveTaskContent(destTask, sourceTask, movetype);
+                }
+                string message = string.Format(copy ? ElementCommands.TASK_CONTENT_COPIED : ElementCommands.TASK_CONTENT_MOVED, destTask.Name, sourceTask.Name);
+                Logger.AddMessage(new LogMessage(message, LogMessageSeverity.Information));
+
+                if (!MoveElementServices.CheckIfSameMechanismModel(destTask, sourceTask))
+                {
+                    Logger.AddMessage(new LogMessage(ElementCommands.MOVE_TASKDATA_DIFFERENT_MECHMODEL, LogMessageSeverity.Warning));
+                }
+
+                if (movetype != InterTaskTranslation.wobj)
+                {
+                    message = copy ? ElementCommands.COPY_TASKDATA_WORKOBJECT_BF_CHANGED : ElementCommands.MOVE_TASKDATA_WORKOBJECT_BF_CHANGED;
+                    Logger.AddMessage(new LogMessage(message, LogMessageSeverity.Warning));
+                }
+            }
+            catch (RapidInvalidNameException ex)
+            {
+                string errMsg = copy ? ElementCommands.COPY_TASK_CONTENT_FAILED : ElementCommands.MOVE_TASK_CONENT_FAILED;
+                Logger.AddMessage(new LogMessage(errMsg, LogMessageSeverity.Error));
+                errMsg = string.Format(ElementCommands.COULD_NOT_GENERATE_UNIQUE_NAME, ex.Name, ex.RapidObject.TypeDisplayName);
+                Logger.AddMessage(new LogMessage(errMsg, LogMessageSeverity.Error));
+            }
+        }
+    }
+}
