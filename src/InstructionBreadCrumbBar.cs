@@ -8,7 +8,6 @@ using ABB.Robotics.RobotStudio.Stations;
 using ABB.Robotics.RobotStudio.UI;
 using ABB.Robotics.RobotStudio.Diagnostics;
 using RobotStudio.API.Internal;
-using RobotStudio.Services.Controller;
 
 namespace ValleTia.ElementCommands
 {

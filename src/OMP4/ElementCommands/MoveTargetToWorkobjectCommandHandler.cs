@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using ABB.Robotics.RobotStudio.Environment;
-using ABB.Robotics.RobotStudio.Project;
+using static ABB.Robotics.RobotStudio.Project;
 using ABB.Robotics.RobotStudio.Stations;
 using ValleTia.StationLogic;
 using System.Windows.Forms;
 using System;
 using ABB.Robotics.RobotStudio;
-using ABB.Robotics.RobotStudio.Selection;
+using static ABB.Robotics.RobotStudio.Selection;
 
 namespace ValleTia.ElementCommands
 {

@@ -115,11 +115,11 @@ namespace ValleTia.ElementCommands
 					try
 					{
 						if (!await (moveInstruction.JumpToAsync(true)))
-							Logger.AddMessage(new LogMessage(Properties.ElementCommands.JUMP_FAILED_NO_VALID_CONFIGURATION_FOUND, LogMessageSeverity.Warning));
+							Logger.AddMessage(new LogMessage(ElementCommands.JUMP_FAILED_NO_VALID_CONFIGURATION_FOUND, LogMessageSeverity.Warning));
 					}
 					catch (Exception)
 					{
-						Logger.AddMessage(new LogMessage(Properties.ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
+						Logger.AddMessage(new LogMessage(ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
 					}
 					return;
 				}
@@ -134,11 +134,11 @@ namespace ValleTia.ElementCommands
 				try
 				{
 					if (!await (jointtarget.JumpToAsync(true)))
-						Logger.AddMessage(new LogMessage(string.Format(Properties.ElementCommands.REVERSE_PATH_OUTSIDE_LIMITS, jointtarget.Name), LogMessageSeverity.Warning));
+						Logger.AddMessage(new LogMessage(string.Format(ElementCommands.REVERSE_PATH_OUTSIDE_LIMITS, jointtarget.Name), LogMessageSeverity.Warning));
 				}
 				catch (Exception)
 				{
-					Logger.AddMessage(new LogMessage(Properties.ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
+					Logger.AddMessage(new LogMessage(ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
 				}
 				return;
 			}
@@ -166,15 +166,15 @@ namespace ValleTia.ElementCommands
 					else if (robtarget.ConfigurationStatus > 0)
 					{
 						var dataDeclaration = robtarget.ConfigurationData;
-						Logger.AddMessage(new LogMessage(string.Format(Properties.ElementCommands.JUMP_FAILED_CONFIGURATION_NOT_VALID, dataDeclaration.Cf1, dataDeclaration.Cf4, dataDeclaration.Cf6, dataDeclaration.Cfx), LogMessageSeverity.Warning));
+						Logger.AddMessage(new LogMessage(string.Format(ElementCommands.JUMP_FAILED_CONFIGURATION_NOT_VALID, dataDeclaration.Cf1, dataDeclaration.Cf4, dataDeclaration.Cf6, dataDeclaration.Cfx), LogMessageSeverity.Warning));
 						await ShowConfigurationsDialog(target, moveInstruction);
 					}
 					else
-						Logger.AddMessage(new LogMessage(Properties.ElementCommands.JUMP_FAILED_NO_VALID_CONFIGURATION_FOUND, LogMessageSeverity.Warning));
+						Logger.AddMessage(new LogMessage(ElementCommands.JUMP_FAILED_NO_VALID_CONFIGURATION_FOUND, LogMessageSeverity.Warning));
 				}
 				catch (Exception)
 				{
-					Logger.AddMessage(new LogMessage(Properties.ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
+					Logger.AddMessage(new LogMessage(ElementCommands.FAILED_TO_CALCULATE_CONFIGURATIONS, LogMessageSeverity.Warning));
 				}
 			else
 				await ShowConfigurationsDialog(target, moveInstruction);

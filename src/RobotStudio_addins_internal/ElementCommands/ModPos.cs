@@ -133,7 +133,7 @@ namespace ValleTia.ElementCommands
 			if (controller is not null)
 				jointTarget.SetExternalAxes(ElementCommandServices.GetExternalAxisValues(task, wobj), true);		//Modify joint targets (external axes)
 
-			var logmsg = string.Format(Properties.ElementCommands.MODPOS_TARGET_UPDATED, jointTarget.Name);
+			var logmsg = string.Format(ElementCommands.MODPOS_TARGET_UPDATED, jointTarget.Name);
 			Logger.AddMessage(new LogMessage(logmsg));
 		}
 
@@ -171,13 +171,13 @@ namespace ValleTia.ElementCommands
 
 			if (task.ActiveTool != tool)
 			{
-				Logger.AddMessage(new LogMessage(Properties.ElementCommands.DIFFERENT_TOOL));
+				Logger.AddMessage(new LogMessage(ElementCommands.DIFFERENT_TOOL));
 				return;
 			}
 
 			if (task.ActiveWorkObject != wobj)
 			{
-				Logger.AddMessage(new LogMessage(Properties.ElementCommands.DIFFERENT_WORKOBJECT));
+				Logger.AddMessage(new LogMessage(ElementCommands.DIFFERENT_WORKOBJECT));
 				return;
 			}
 
@@ -210,7 +210,7 @@ namespace ValleTia.ElementCommands
 
 			robTarget.ConfigurationStatus = ConfigurationStatus.Standard;
 
-			var logmsg = string.Format(Properties.ElementCommands.MODPOS_TARGET_UPDATED, robTarget.Name);
+			var logmsg = string.Format(ElementCommands.MODPOS_TARGET_UPDATED, robTarget.Name);
 			Logger.AddMessage(new LogMessage(logmsg));
 		}
 

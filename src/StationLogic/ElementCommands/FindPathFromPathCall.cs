@@ -1,6 +1,6 @@
 using System.Linq;
 using ValleTia.GUISupport;
-using ABB.Robotics.RobotStudio.Selection;
+using static ABB.Robotics.RobotStudio.Selection;
 using ABB.Robotics.RobotStudio.Stations;
 using ABB.Robotics.RobotStudio.Environment;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
 using ABB.Robotics.RobotStudio;
-using ABB.Robotics.RobotStudio.Selection;
+using static ABB.Robotics.RobotStudio.Selection;
 using ValleTia.StationLogic;
 
 namespace ValleTia.ElementCommands

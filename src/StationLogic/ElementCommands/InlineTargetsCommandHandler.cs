@@ -1,4 +1,4 @@
-using ABB.Robotics.RobotStudio.Selection;
+using static ABB.Robotics.RobotStudio.Selection;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
 

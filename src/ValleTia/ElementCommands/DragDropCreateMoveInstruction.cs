@@ -5,11 +5,7 @@ using ValleTia.GUISupport;
 using ValleTia.StationLogic;
 using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio.UI;
-using RobotStudio.Services.RobApi;
-using RobotStudio.Services.Kinematics;
 using ABB.Robotics.RobotStudio.Environment;
-using RsController = RobotStudio.Services.Controller.Controller;
-using RsServices = RobotStudio.Services.Controller;
 
 namespace ValleTia.ElementCommands
 {

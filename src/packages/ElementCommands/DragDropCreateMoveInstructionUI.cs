@@ -1,13 +1,8 @@
 using ValleTia.GUISupport;
-using ABB.Robotics.RobotStudio.Controllers;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.Math;
-using RobotStudio.Services.RobApi;
-using ABB.Robotics.Math.Shapes;
-using ABB.Robotics.RobotStudio.MathViz;
 using ABB.Robotics.RobotStudio.Stations;
 using ABB.Robotics.RobotStudio.UI;
-using RobotStudio.Services.Kinematics;
 
 namespace ValleTia.ElementCommands
 {

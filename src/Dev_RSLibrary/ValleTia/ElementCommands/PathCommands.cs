@@ -2,7 +2,7 @@ namespace ValleTia.ElementCommands
 {
     using ABB.Robotics.RobotStudio;
     using ABB.Robotics.RobotStudio.Environment;
-    using ABB.Robotics.RobotStudio.Selection;
+    using static ABB.Robotics.RobotStudio.Selection;
     using ABB.Robotics.RobotStudio.Stations;
     using ABB.Robotics.RobotStudio.UI;
     using global::RobotStudio.API.Internal;

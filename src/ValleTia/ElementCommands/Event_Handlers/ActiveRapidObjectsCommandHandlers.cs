@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
 using RobotStudio.API.Internal;
-using ABB.Robotics.RobotStudio.ToolTips;
 using System.Windows.Forms;
 
 namespace ValleTia.ElementCommands

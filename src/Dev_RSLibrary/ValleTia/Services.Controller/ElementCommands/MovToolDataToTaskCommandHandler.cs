@@ -5,8 +5,8 @@ namespace ValleTia.ElementCommands
     using System.Windows.Forms;
     using ABB.Robotics.RobotStudio;
     using ABB.Robotics.RobotStudio.Environment;
-    using ABB.Robotics.RobotStudio.Project;
-    using ABB.Robotics.RobotStudio.Selection;
+    using static ABB.Robotics.RobotStudio.Project;
+    using static ABB.Robotics.RobotStudio.Selection;
     using ABB.Robotics.RobotStudio.Stations;
     using ValleTia.StationLogic;
 
