@@ -64,17 +64,26 @@ namespace ABB.Robotics.RobotStudio.Environment
 
         /// <summary>
         /// Host's side: presses the button. Its state is asked first (<see cref="UpdateState"/>); a disabled
-        /// button does nothing and gives false. Otherwise raises <see cref="ExecuteCommand"/> and waits for
-        /// the <see cref="ExecuteCommandEventArgs.CompletionTask"/> that a handler may set.
+        /// button does nothing and gives false. Otherwise raises <see cref="ExecuteCommand"/> inside an undo
+        /// step named by the caption, and waits for the <see cref="ExecuteCommandEventArgs.CompletionTask"/>
+        /// that a handler may set before ending the step.
         /// </summary>
         public async Task<bool> Execute()
         {
             if (!UpdateState().Enabled)
                 return false;
-            var args = new ExecuteCommandEventArgs(Id);
-            ExecuteCommand?.Invoke(this, args);
-            if (args.CompletionTask != null)
-                await args.CompletionTask;
+            object step = Project.UndoContext.BeginCommandStep(Caption);
+            try
+            {
+                var args = new ExecuteCommandEventArgs(Id);
+                ExecuteCommand?.Invoke(this, args);
+                if (args.CompletionTask != null)
+                    await args.CompletionTask;
+            }
+            finally
+            {
+                Project.UndoContext.EndCommandStep(step);
+            }
             return true;
         }
     }

@@ -77,10 +77,21 @@ namespace ABB.Robotics.RobotStudio.Environment
             return args.Items.AsReadOnly();
         }
 
-        /// <summary>Host's side: chooses the entry with this tag: raises <see cref="ExecuteCommand"/>.</summary>
+        /// <summary>
+        /// Host's side: chooses the entry with this tag: raises <see cref="ExecuteCommand"/> inside an undo
+        /// step named by the caption.
+        /// </summary>
         public void Execute(object tag)
         {
-            ExecuteCommand?.Invoke(this, new CommandGroupExecuteCommandEventArgs(Id, tag));
+            object step = Project.UndoContext.BeginCommandStep(Caption);
+            try
+            {
+                ExecuteCommand?.Invoke(this, new CommandGroupExecuteCommandEventArgs(Id, tag));
+            }
+            finally
+            {
+                Project.UndoContext.EndCommandStep(step);
+            }
         }
     }
 }
