@@ -29,9 +29,10 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// <summary>Named values of the process, such as "Private" (not offered to the user).</summary>
         public RsAttributeCollection Attributes { get; private set; }
 
-        /// <summary>The name of the instruction that the process moves with for the motion type, or null.</summary>
+        /// <summary>The name of the instruction that the process moves with for the motion type (its active template first), or null.</summary>
         public string GetMoveInstructionDescriptionName(MotionType motionType)
-            => ProcessTemplates.Select(t => t.GetTemplate(motionType)).FirstOrDefault(t => t != null)?.Name;
+            => new[] { ActiveProcessTemplate }.Concat(ProcessTemplates)
+                .Select(t => t?.GetTemplate(motionType)).FirstOrDefault(t => t != null)?.Name;
 
         public override ProjectObject Copy()
         {
