@@ -75,6 +75,8 @@ namespace Host
                 output.WriteLine("error: " + ex.Message);
             }
             Pump(pending);
+            if (pending != null && pending.IsFaulted)
+                output.WriteLine("error: " + pending.Exception.GetBaseException().Message);
             dialogTimer.Stop();
         }
 
@@ -100,6 +102,14 @@ namespace Host
                     var axes = new RobotAxisValues();
                     RobotAxisValues.SetAxisValues(ref axes, Numbers(args, 1, 6));
                     jointTarget.SetRobotAxes(axes, null, false);
+                    return null;
+                case "eax":
+                    var eax = new ExternalAxisValues();
+                    ExternalAxisValues.SetAxisValues(ref eax, Numbers(args, 1, 6));
+                    if (Task.DataDeclarations[args[0]] is RsJointTarget eaxJointTarget)
+                        eaxJointTarget.SetExternalAxes(eax, false);
+                    else
+                        ((RsRobTarget)Task.DataDeclarations[args[0]]).SetExternalAxes(eax, false);
                     return null;
                 case "path":
                     Task.PathProcedures.Add(new RsPathProcedure(args[0]));
@@ -276,9 +286,9 @@ namespace Host
             switch (data)
             {
                 case RsRobTarget robTarget:
-                    return $": {Format(Millimetres(robTarget.Frame.Matrix.Translation))} cfg {robTarget.ConfigurationData} {robTarget.ConfigurationStatus}";
+                    return $": {Format(Millimetres(robTarget.Frame.Matrix.Translation))} cfg {robTarget.ConfigurationData} {robTarget.ConfigurationStatus}{Eax(robTarget.GetExternalAxes(false))}";
                 case RsJointTarget jointTarget:
-                    return ": " + Format(jointTarget.GetRobotAxes(false).GetAxisValues());
+                    return ": " + Format(jointTarget.GetRobotAxes(false).GetAxisValues()) + Eax(jointTarget.GetExternalAxes(false));
                 case RsToolData tool:
                     return $": {Format(Millimetres(tool.Frame.Matrix.Translation))}{(tool.RobotHold ? "" : " fixed")}";
                 case RsWorkObject wobj:
@@ -288,6 +298,10 @@ namespace Host
             }
         }
 
+        /// <summary>The external axis values (9E9: unused), when any is used.</summary>
+        private static string Eax(ExternalAxisValues values)
+            => values.GetAxisValues().Any(v => v < 9E9) ? " eax " + Format(values.GetAxisValues()) : "";
+
         /// <summary>Answers the open dialog with the next answer: a button's text, and a list row to choose first.</summary>
         private void AnswerDialog()
         {
@@ -295,7 +309,8 @@ namespace Host
             if (dialog == null)
                 return;
             dialogTimer.Stop();
-            output.WriteLine($"dialog {dialog.Text}: " + string.Join(" ", Controls(dialog).OfType<Label>().Select(l => l.Text)));
+            output.WriteLine($"dialog {dialog.Text}: " + string.Join(" ", Controls(dialog).OfType<Label>().Select(l => l.Text))
+                + dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(dialog)); // a MessageBox draws its text
             string[] answer = answers.Count > 0 ? answers.Dequeue() : new[] { "Cancel" };
             if (answer.Length > 1)
             {

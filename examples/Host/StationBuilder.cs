@@ -14,21 +14,26 @@ namespace Host
             station.DefaultTask = NewTask("Default", null);
             var controller = new RsIrc5Controller { Name = "Controller1", SystemPath = "/systems/Controller1", SystemState = SystemState.Started };
             station.Irc5Controllers.Add(controller);
-            AddRobot(controller, "T_ROB1", "IRB_A", "IRB A", new Vector3(0, 0, 0));
-            AddRobot(controller, "T_ROB2", "IRB_B", "IRB B", new Vector3(2, 0, 0));
+            station.GraphicComponents.Add(AddRobot(controller, "T_ROB1", "IRB_A", "IRB A", new Vector3(0, 0, 0)));
+            station.GraphicComponents.Add(AddRobot(controller, "T_ROB2", "IRB_B", "IRB B", new Vector3(2, 0, 0)));
             var frame = new Frame { Name = "Frame_1" };
             frame.Transform.Matrix = new Matrix4(new Vector3(0.8, 0.3, 0.2));
             station.Frames.Add(frame);
             return station;
         }
 
-        private static void AddRobot(RsIrc5Controller controller, string taskName, string robotName, string model, Vector3 position)
+        /// <summary>A robot of the controller, with a tool part at its flange, and its task.</summary>
+        private static Mechanism AddRobot(RsIrc5Controller controller, string taskName, string robotName, string model, Vector3 position)
         {
             var robot = new Mechanism { Name = robotName, ModelName = model, MechanismType = MechanismType.Robot };
             robot.Transform.Matrix = new Matrix4(position);
+            var tool = new Part { Name = robotName + "_Tool" };
+            tool.Transform.Matrix = robot.CalculateForwardKinematics(robot.GetJointValues(), out _);
+            robot.GraphicComponents.Add(tool);
             RsTask task = NewTask(taskName, robot);
             controller.Tasks.Add(task);
             controller.MechanicalUnits.Add(new RsMechanicalUnit { Name = robotName, Mechanism = robot });
+            return robot;
         }
 
         private static RsTask NewTask(string name, Mechanism robot)

@@ -128,14 +128,14 @@ namespace ValleTia.ElementCommands
             {
                 sourceTask.DataDeclarations.Remove(toolDataToMove);
             }
+            List<string> dataNames = new List<string>(1);
+            dataNames.Add(toolDataToMove.Name);
             SetUniqueNameInTask(targetTask, toolDataToMove);
             targetTask.DataDeclarations.Add(toolDataToMove);
             if (isFixed)
             {
                 TranslateMovedGeometricData(sourceTask, targetTask, toolDataToMove.Frame, oldGlobalMatrix, translation);
             }
-            List<string> dataNames = new List<string>(1);
-            dataNames.Add(toolDataToMove.Name);
             RemoveReferencingMoveInstructions(sourceTask, dataNames);
         }
         // The global name can be changed when a RobTarget is moved from one task to another e.g. when drag and dropping in one station
@@ -1247,7 +1247,7 @@ namespace ValleTia.ElementCommands
 
             RsWorkObject newWobj = new RsWorkObject() { Name = oldRobTarget.Name, Synchronize = oldRobTarget.Synchronize };
 
-            newWobj.UserFrame.Matrix = target.Transform.Matrix;
+            newWobj.UserFrame.Matrix = task.Frame.Inverse() * target.Transform.GlobalMatrix;
 
             bool sameModule = String.Compare(newWobj.ModuleName, oldRobTarget.ModuleName, true) == 0; 
             if (!sameModule && (bool)Options.GetValue("RobotStudio", "Synchronization.ShowDefaultSyncSettingNotification"))
@@ -1550,6 +1550,15 @@ namespace ValleTia.ElementCommands
             {
                 TranslateMovedGeometricData(sourceTask, targetTask, workobjectToMove.UserFrame, oldGlobalMatrix, wobjTranslation);
             }
+            if (sourceTask != targetTask)
+            {
+                List<string> dataNames = new List<string>(existingTargets.Length);
+                foreach (RsTarget t in existingTargets)
+                {
+                    dataNames.Add(t.RobTarget.Name);
+                }
+                RemoveReferencingMoveInstructions(sourceTask, dataNames);
+            }
             foreach (RsTarget target in existingTargets)
             {
                 sourceTask.DataDeclarations.Remove(target.RobTarget);
@@ -1557,16 +1566,6 @@ namespace ValleTia.ElementCommands
                 SetUniqueNameInTask(targetTask, target);
                 targetTask.DataDeclarations.Add(target.RobTarget);
                 targetTask.Targets.Add(target);
-
-                if (sourceTask != targetTask)
-                {
-                    List<string> dataNames = new List<string>(existingTargets.Length);
-                    foreach (RsTarget t in existingTargets)
-                    {
-                        dataNames.Add(t.RobTarget.Name);
-                    }
-                    RemoveReferencingMoveInstructions(sourceTask, dataNames);
-                }
             }
         }
 

@@ -270,9 +270,12 @@ namespace ValleTia.ElementCommands
             }
 
             // same task?
-            if (ObjectServices.GetParentOfType<RsTask>(targetobj) != ObjectServices.GetParentOfType<RsTask>(objects[0] as ProjectObject))
+            foreach (object obje in objects)
             {
-                return false;
+                if (ObjectServices.GetParentOfType<RsTask>(targetobj) != ObjectServices.GetParentOfType<RsTask>(obje as ProjectObject))
+                {
+                    return false;
+                }
             }
 
             return true;

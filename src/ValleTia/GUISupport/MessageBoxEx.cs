@@ -65,7 +65,7 @@ namespace ValleTia.GUISupport
             {
                 if ((buttons & answer) == 0)
                     continue;
-                var button = new Button { Text = answer == MessageBoxExButtons.YesToAll ? "Yes to All" : answer.ToString(), Tag = answer };
+                var button = new Button { Text = answer == MessageBoxExButtons.YesToAll ? "Yes to All" : answer == MessageBoxExButtons.No ? "No" : answer.ToString(), Tag = answer };
                 button.Click += (s, e) => { Answer = (MessageBoxExButtons)((Button)s).Tag; DialogResult = DialogResult.OK; };
                 buttonPanel.Controls.Add(button);
             }

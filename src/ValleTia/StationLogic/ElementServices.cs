@@ -36,7 +36,7 @@ namespace ValleTia.StationLogic
         {
             foreach (RsDataDeclaration data in fromTask.DataDeclarations.ToArray())
             {
-                if (ElementCommandServices.IsDataDeclarationReadOnly(data) || data is RsRobTarget)
+                if (ElementCommandServices.IsDataDeclarationReadOnly(data) || data is RsRobTarget || IsInTask(toTask, data))
                     continue;
                 if (data is RsToolData tool)
                     ElementCommandServices.CopyToolDataToTask(tool, toTask, translation, fromTask);
@@ -72,7 +72,7 @@ namespace ValleTia.StationLogic
             }
             foreach (RsDataDeclaration data in fromTask.DataDeclarations.ToArray())
             {
-                if (ElementCommandServices.IsDataDeclarationReadOnly(data) || data is RsRobTarget)
+                if (ElementCommandServices.IsDataDeclarationReadOnly(data) || data is RsRobTarget || IsInTask(toTask, data))
                     continue;
                 if (data is RsToolData tool)
                     ElementCommandServices.MoveToolDataToTask(tool, toTask, translation, fromTask);
@@ -85,6 +85,12 @@ namespace ValleTia.StationLogic
                     toTask.DataDeclarations.Add(data);
                 }
             }
+        }
+
+        /// <summary>The task has data of this name and type already (such as predefined speed and zone data).</summary>
+        private static bool IsInTask(RsTask task, RsDataDeclaration data)
+        {
+            return task.FindDataDeclarationFromModuleScope(data.Name, data.ModuleName)?.DataType == data.DataType;
         }
 
         private static bool IsInDefaultWorkObject(RsTarget target)

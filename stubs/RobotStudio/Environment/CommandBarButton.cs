@@ -66,7 +66,8 @@ namespace ABB.Robotics.RobotStudio.Environment
         /// Host's side: presses the button. Its state is asked first (<see cref="UpdateState"/>); a disabled
         /// button does nothing and gives false. Otherwise raises <see cref="ExecuteCommand"/> inside an undo
         /// step named by the caption, and waits for the <see cref="ExecuteCommandEventArgs.CompletionTask"/>
-        /// that a handler may set before ending the step.
+        /// that a handler may set before ending the step. The task goes on on the caller's synchronization
+        /// context: a host on a UI thread pumps messages until it ends, rather than blocking on it.
         /// </summary>
         public async Task<bool> Execute()
         {

@@ -49,7 +49,9 @@ namespace ABB.Robotics.RobotStudio.Environment
         /// <summary>Adds the host's control with this ID (a button when the host has no such control yet).</summary>
         public void Add(string id)
         {
-            Add(UIEnvironment.CommandBarControls[id] ?? CommandBarButton.FromID(id));
+            CommandBarControl control = UIEnvironment.CommandBarControls[id] ?? CommandBarButton.FromID(id);
+            if (!Contains(control))
+                Add(control);
         }
     }
 

@@ -59,23 +59,6 @@ namespace ABB.Robotics.Math
 
         public Vector3 UpperLeftColumn(int column) => new Vector3(this[0, column], this[1, column], this[2, column]);
 
-        /// <summary>Euler angles about Z, then Y, then X (radians), of the rotation part.</summary>
-        public Vector3 EulerZYX
-        {
-            get
-            {
-                double y = System.Math.Atan2(-this[2, 0], System.Math.Sqrt(this[0, 0] * this[0, 0] + this[1, 0] * this[1, 0]));
-                double z = System.Math.Atan2(this[1, 0], this[0, 0]);
-                double x = System.Math.Atan2(this[2, 1], this[2, 2]);
-                return new Vector3(x, y, z);
-            }
-        }
-
-        public Vector3 MultiplyPoint(Vector3 p) => new Vector3(
-            this[0, 0] * p.x + this[0, 1] * p.y + this[0, 2] * p.z + this[0, 3],
-            this[1, 0] * p.x + this[1, 1] * p.y + this[1, 2] * p.z + this[1, 3],
-            this[2, 0] * p.x + this[2, 1] * p.y + this[2, 2] * p.z + this[2, 3]);
-
         public static Matrix4 operator *(Matrix4 a, Matrix4 b)
         {
             double[] v = new double[16];
@@ -146,15 +129,6 @@ namespace ABB.Robotics.Math
             for (int c = 0; c < 3; c++) { v[c] = cols[c].x; v[4 + c] = cols[c].y; v[8 + c] = cols[c].z; }
             v[12] = v[13] = v[14] = 0; v[15] = 1;
             m = v;
-        }
-
-        public bool AlmostEquals(Matrix4 other, double tolerance = 1e-9)
-        {
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++)
-                    if (System.Math.Abs(this[r, c] - other[r, c]) > tolerance)
-                        return false;
-            return true;
         }
 
         public override string ToString() => Translation.ToString();

@@ -14,7 +14,6 @@ namespace ABB.Robotics.Math
         }
 
         public double Length() => System.Math.Sqrt(x * x + y * y + z * z);
-        public double Dot(Vector3 v) => x * v.x + y * v.y + z * v.z;
         public Vector3 Cross(Vector3 v) => new Vector3(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
         public Vector3 Normalized() { double l = Length(); return l == 0 ? this : this * (1 / l); }
 

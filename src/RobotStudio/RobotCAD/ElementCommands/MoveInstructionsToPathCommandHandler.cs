@@ -218,7 +218,7 @@ namespace ValleTia.ElementCommands
                 return;
 
             Type[] types = Selection.SelectedObjects.GetTypes();
-            if (types.Length == 1 && types[0] == typeof(RsInstruction))
+            if (types.Length == 0 || !types.All(typeof(RsInstruction).IsAssignableFrom))
                 return;
 
             List<RsPathProcedure> forbiddenPaths = new List<RsPathProcedure>();

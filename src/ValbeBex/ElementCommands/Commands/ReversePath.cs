@@ -317,7 +317,7 @@ namespace ValleTia.ElementCommands
                             instructionTemplate = GetDefaultMoveJ(task);
                             if (instructionTemplate == null)
                             {
-                                throw new InvalidOperationException("Error JointTarget");
+                                throw new CommonException("Error JointTarget");
                             }
                             indexOfMoveInstructionToClonePosition = indexOfCartesianInstructionWithInstructionTemplate;
                         }
@@ -327,7 +327,7 @@ namespace ValleTia.ElementCommands
                         indexOfMoveInstructionToClonePosition = index != 0 ? moveInstructionInfo.Count - index : 0;
                     }
                   
-                    RsMoveInstruction newMoveInstruction = (RsMoveInstruction)path.Instructions[indexOfMoveInstructionToClonePosition].Copy();
+                    RsMoveInstruction newMoveInstruction = (RsMoveInstruction)instructions[indexOfMoveInstructionToClonePosition].Copy();
                     instructions.Insert(instructions.IndexOf(moveInstruction) + 1, newMoveInstruction);
                     instructions.Remove(moveInstruction);
                     moveInstruction = newMoveInstruction;
@@ -386,7 +386,7 @@ namespace ValleTia.ElementCommands
                 {
                     // Add joint targets.
                     string workObjectName = "wobj0";
-                    string jointTargetMame = MakeVirtualJointTarget(nextInstruction.JointTarget, task, path.ModuleName, workObjectName, instructionInfo.Tool);
+                    string jointTargetMame = MakeVirtualJointTarget(nextInstruction.JointTarget, task, path.ModuleName, workObjectName, nextInstruction.Tool);
 
                     if (jointTargetMame.Length > 0)
                     {
@@ -402,7 +402,8 @@ namespace ValleTia.ElementCommands
                     }
                 }
 
-                // Set zone value.
+                // Set tool and zone value.
+                moveInstruction.GetToolArgument().Value = nextInstruction.Tool;
                 moveInstruction.InstructionArguments[instructionInfo.ZoneName].Value = nextInstruction.Zone;
 
                 // Insert Action instructions, if there are any
