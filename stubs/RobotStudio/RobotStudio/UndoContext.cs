@@ -39,9 +39,6 @@ namespace ABB.Robotics
 
         private Step Innermost => openSteps.Count > 0 ? openSteps[openSteps.Count - 1] : null;
 
-        /// <summary>Number of open (nested) steps.</summary>
-        public int Depth => openSteps.Count;
-
         /// <summary>Host's side: names of the outermost steps that ended without being cancelled, oldest first.</summary>
         public List<string> EndedSteps { get; } = new List<string>();
 
