@@ -79,20 +79,12 @@ namespace QualeLia.AdditionalTools
             Stop first = stops.First(s => s.Target != null);
             foreach (Stop stop in stops)
             {
-                CurrentTarget = stop.Name;
-                if (stop.Target == null)
-                {
-                    if (!mechanism.SetJointValues(stop.JointValues, true))
-                        return false;
-                    continue;
-                }
-                RsRobTarget robTarget = stop.Target.RobTarget;
+                RsRobTarget robTarget = stop.Target?.RobTarget;
                 ConfigurationData? start = stop == first && robTarget.ConfigurationStatus > ConfigurationStatus.None
                     ? robTarget.ConfigurationData : (ConfigurationData?)null;
-                double[] values = mechanism.Solve(stop.Target, stop.Tool, start, true).FirstOrDefault();
-                if (values == null || !mechanism.SetJointValues(values, true))
+                if (!MoveTo(stop, start, out double[] values))
                     return false;
-                if (stop != first || start == null)
+                if (robTarget != null && (stop != first || start == null))
                 {
                     robTarget.ConfigurationData = mechanism.GetConfiguration(values);
                     robTarget.ConfigurationStatus = ConfigurationStatus.Defined;
@@ -112,18 +104,10 @@ namespace QualeLia.AdditionalTools
             {
                 foreach (Stop stop in stops)
                 {
-                    CurrentTarget = stop.Name;
-                    if (stop.Target == null)
-                    {
-                        if (!mechanism.SetJointValues(stop.JointValues, true))
-                            return false;
-                        continue;
-                    }
-                    RsRobTarget robTarget = stop.Target.RobTarget;
-                    ConfigurationData? configuration = robTarget.ConfigurationStatus > ConfigurationStatus.None
+                    RsRobTarget robTarget = stop.Target?.RobTarget;
+                    ConfigurationData? configuration = robTarget != null && robTarget.ConfigurationStatus > ConfigurationStatus.None
                         ? robTarget.ConfigurationData : (ConfigurationData?)null;
-                    double[] values = mechanism.Solve(stop.Target, stop.Tool, configuration, true).FirstOrDefault();
-                    if (values == null || !mechanism.SetJointValues(values, true))
+                    if (!MoveTo(stop, configuration, out _))
                         return false;
                 }
                 return true;
@@ -132,6 +116,14 @@ namespace QualeLia.AdditionalTools
             {
                 mechanism.SetJointValues(start, false);
             }
+        }
+
+        /// <summary>Moves the robot to a stop (a target in the configuration, when one is given); false when it cannot.</summary>
+        private bool MoveTo(Stop stop, ConfigurationData? configuration, out double[] values)
+        {
+            CurrentTarget = stop.Name;
+            values = stop.Target == null ? stop.JointValues : mechanism.Solve(stop.Target, stop.Tool, configuration, true).FirstOrDefault();
+            return values != null && mechanism.SetJointValues(values, true);
         }
 
         private void AddTargetStop(RsTask task, RsPathProcedure path, RsMoveInstruction move, RsInstructionArgument point)
