@@ -77,6 +77,8 @@ namespace Host
             Pump(pending);
             if (pending != null && pending.IsFaulted)
                 output.WriteLine("error: " + pending.Exception.GetBaseException().Message);
+            UIEnvironment.RaiseIdle(); // the host goes idle when a command has ended
+            Pump(null);
             dialogTimer.Stop();
         }
 
@@ -159,9 +161,6 @@ namespace Host
                     return null;
                 case "answer":
                     answers.Enqueue(args);
-                    return null;
-                case "idle":
-                    UIEnvironment.RaiseIdle();
                     return null;
                 case "print":
                     Print();

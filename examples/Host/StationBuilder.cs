@@ -59,17 +59,20 @@ namespace Host
             foreach (RsInstructionDescription description in new[] { moveJ, moveL, moveC, moveAbsJ, setDO, setBrush })
                 task.InstructionDescriptions.Add(description);
 
-            var definition = new RsProcessDefinition("Default");
-            var moves = new RsProcessTemplate("Default");
-            moves.InstructionTemplates.Add(Template(moveJ, MotionType.Joint));
-            moves.InstructionTemplates.Add(Template(moveL, MotionType.Linear));
-            moves.InstructionTemplates.Add(Template(moveC, MotionType.Circular));
-            var absJ = new RsProcessTemplate("MoveAbsJ");
-            absJ.InstructionTemplates.Add(Template(moveAbsJ, MotionType.Joint));
-            definition.ProcessTemplates.Add(moves);
-            definition.ProcessTemplates.Add(absJ);
-            task.ProcessDefinitions.Add(definition);
+            task.ProcessDefinitions.Add(Process("Move", "Default", Template(moveJ, MotionType.Joint), Template(moveL, MotionType.Linear), Template(moveC, MotionType.Circular)));
+            task.ProcessDefinitions.Add(Process("MoveAbsJ", "MoveAbsJ", Template(moveAbsJ, MotionType.Joint)));
             return task;
+        }
+
+        /// <summary>A process definition with one template: one move instruction for each motion type.</summary>
+        private static RsProcessDefinition Process(string name, string templateName, params RsInstructionTemplate[] templates)
+        {
+            var definition = new RsProcessDefinition(name);
+            var template = new RsProcessTemplate(templateName);
+            foreach (RsInstructionTemplate instructionTemplate in templates)
+                template.InstructionTemplates.Add(instructionTemplate);
+            definition.ProcessTemplates.Add(template);
+            return definition;
         }
 
         private static RsInstructionParameter Point(string name, string dataType, RsPointType pointType)

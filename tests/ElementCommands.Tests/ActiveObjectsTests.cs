@@ -36,7 +36,7 @@ namespace ElementCommands.Tests
         {
             HostSession host = new HostSession();
             Assert.Equal("Default", host.Task.Name);
-            Assert.Equal(new[] { "tool0", "wobj0", "Default", "Default" }, new[] { host.Task.ActiveTool.Name,
+            Assert.Equal(new[] { "tool0", "wobj0", "Move", "Default" }, new[] { host.Task.ActiveTool.Name,
                 host.Task.ActiveWorkObject.Name, host.Task.ActiveProcessDefinition.Name, host.Task.ActiveProcessDefinition.ActiveProcessTemplate.Name });
         }
 
@@ -64,9 +64,12 @@ namespace ElementCommands.Tests
         [Fact]
         public void StatusBar_ShowsTheActiveTemplateAndDataAndChangesThem()
         {
-            HostSession host = FindCommandsTests.PathWithMoves().Run("idle", "popup \\WObj:=Table wobj0", "idle",
-                "popup MoveJ \"MoveL (Default : Default)\"", "idle", "popup v1000 v100", "idle");
+            HostSession host = FindCommandsTests.PathWithMoves().Run("popup \\WObj:=Table wobj0", "popup MoveJ",
+                "popup MoveJ \"MoveAbsJ (MoveAbsJ : MoveAbsJ)\"", "popup MoveAbsJ");
 
+            Assert.Contains("Instruction Template | [MoveJ (Move : Default)] | MoveL (Move : Default) | ---- | MoveAbsJ (MoveAbsJ : MoveAbsJ) | ----", host.Output);
+            Assert.Contains("MoveL (Move : Default) | ---- | [MoveAbsJ (MoveAbsJ : MoveAbsJ)] | ----", host.Output);
+            host.Run("popup MoveAbsJ \"MoveL (Move : Default)\"", "popup v1000 v100");
             Assert.Equal("wobj0", host.Task.ActiveWorkObject.Name);
             Assert.Equal(ABB.Robotics.RobotStudio.Stations.MotionType.Linear, host.Task.ActiveProcessDefinition.ActiveProcessTemplate.ActiveMotionType);
             string[] bar = UIEnvironment.StatusBar.Panes.Select(p => p.Control).OfType<ToolBarControl>()

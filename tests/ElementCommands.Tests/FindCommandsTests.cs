@@ -9,7 +9,7 @@ namespace ElementCommands.Tests
     {
         /// <summary>T_ROB1 active with the tool Pen, Path_10: MoveJ Target_10, MoveJ Target_20, MoveJ Target_10; Path_20 empty.</summary>
         internal static HostSession PathWithMoves() => new HostSession(
-            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "idle", "tool Pen 0 0 100", "select Pen", "exec SetAsActiveTool",
+            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "tool Pen 0 0 100", "select Pen", "exec SetAsActiveTool",
             "wobj Table 100 0 0", "select Table", "exec SetAsActiveWorkObject",
             "target Target_10 500 0 400", "target Target_20 500 200 400", "path Path_10", "path Path_20",
             "drop Path_10 Target_10 Target_20 Target_10");

@@ -10,8 +10,8 @@ namespace ElementCommands.Tests
     {
         private static readonly string[] Setup =
         {
-            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "idle", "tool Pen 0 0 100", "tool Pen2 0 0 150", "select Pen",
-            "exec SetAsActiveTool", "idle", "wobj Wobj_A 100 50 0", "target Target_10 600 0 400", "target Target_20 620 50 400",
+            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "tool Pen 0 0 100", "tool Pen2 0 0 150", "select Pen",
+            "exec SetAsActiveTool", "wobj Wobj_A 100 50 0", "target Target_10 600 0 400", "target Target_20 620 50 400",
             "target Target_30 800 0 400", "target Target_40 600 -150 400 Wobj_A", "jointtarget JT_1 0 500 400 0 90 0", "path Path_10",
         };
 
@@ -72,7 +72,7 @@ namespace ElementCommands.Tests
         public void ReversePath_KeepsZoneToolAndWorkObjectWithEachTargetAndRemovesActions()
         {
             HostSession host = Session("drop Path_10 Target_10 Target_20", "action Path_10 SetDO Signal=do1 Value=1",
-                "select Pen2", "exec SetAsActiveTool", "idle", "drop Path_10 Target_30 Target_40");
+                "select Pen2", "exec SetAsActiveTool", "drop Path_10 Target_30 Target_40");
             host.Task.PathProcedures["Path_10"].Instructions[0].InstructionArguments["Zone"].Value = "z10";
             host.Run("select Path_10", "answer Yes", "exec ReversePath");
 
@@ -92,10 +92,20 @@ namespace ElementCommands.Tests
             AssertAt(new Vector3(0.6, 0, 0.8), host.Task.Targets["VirtualTarget_10"].Transform.GlobalMatrix);
         }
 
+        [Fact]
+        public void ReversePath_OfJointTargetMoves_ReversesTheirOrder()
+        {
+            HostSession host = Session("jointtarget JT_2 20 500 400 0 90 0", "answer OK 1", "answer Yes", "answer Yes", "drop Path_10 JT_1 JT_2",
+                "select Path_10", "exec ReversePath");
+
+            Assert.Equal(new[] { "MoveJ VirtualTarget_10 z50 Pen wobj0", "MoveJ VirtualTarget_20 z50 Pen wobj0" }, Path(host, "Path_10"));
+            AssertAt(new Vector3(0.6 * System.Math.Cos(System.Math.PI / 9), 0.6 * System.Math.Sin(System.Math.PI / 9), 0.8), host.Task.Targets["VirtualTarget_10"].Transform.GlobalMatrix);
+            Assert.Contains("Path reversed.", host.Log);
+        }
+
         [Theory]
         [InlineData("drop Path_10 Target_10;action Path_10 SetDO Signal=do1 Value=1;drop Path_10 Target_20;answer No", "action instructions that will be removed. Continue?", "Reverse path cancelled.")]
         [InlineData("drop Path_10 Target_10 Target_20;remove zone;answer OK", "No zone parameter was found in instruction MoveJ.", "Failed to reverse the path.")]
-        [InlineData("answer OK 1;answer Yes;answer Yes;drop Path_10 JT_1 JT_1;answer OK", "joint target that cannot be reversed", "Failed to reverse the path.")]
         public void ReversePath_LeavesThePathWhenRefusedOrImpossible(string lines, string shown, string logged)
         {
             HostSession host = Session();
@@ -116,7 +126,7 @@ namespace ElementCommands.Tests
         [Fact]
         public void RemoveUnusedTargets_RemovesUnusedTargetsOfSelectedTasksAndControllers()
         {
-            HostSession host = Session("drop Path_10 Target_10", "combo ActiveTaskCombo \"Controller1 T_ROB2\"", "idle",
+            HostSession host = Session("drop Path_10 Target_10", "combo ActiveTaskCombo \"Controller1 T_ROB2\"",
                 "target Target_50 600 0 400", "select T_ROB2 Controller1", "exec RemoveUnusedTargets");
             RsTask[] tasks = host.Station.Irc5Controllers.Single().Tasks.ToArray();
 

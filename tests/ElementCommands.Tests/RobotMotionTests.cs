@@ -12,7 +12,7 @@ namespace ElementCommands.Tests
     {
         /// <summary>T_ROB1 active with the tool Pen; P1: MoveJ T10, MoveJ T20, MoveJ T30, all reachable.</summary>
         private static HostSession ThreeMoves(params string[] more) => new HostSession(
-            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "idle", "tool Pen 0 0 100", "select Pen", "exec SetAsActiveTool",
+            "combo ActiveTaskCombo \"Controller1 T_ROB1\"", "tool Pen 0 0 100", "select Pen", "exec SetAsActiveTool",
             "target T10 600 0 400", "target T20 800 300 600", "target T30 700 -300 500", "path P1",
             "drop P1 T10 T20 T30").Run(more);
 
@@ -48,7 +48,7 @@ namespace ElementCommands.Tests
         [InlineData("target TFar 5000 0 400", "exec ViewRobotAtTarget", "select TFar", false)]
         public void Jump_MovesToAReachablePoint_WarnsOtherwise(string data, string first, string then, bool reachable)
         {
-            HostSession host = ThreeMoves(data, first, then, "idle");
+            HostSession host = ThreeMoves(data, first, then);
             Assert.Equal(reachable, host.Task.Mechanism.GetJointValues()[0] != 0);
             Assert.Equal(!reachable, host.Log.Length > 1);
         }
@@ -102,11 +102,11 @@ namespace ElementCommands.Tests
         [Fact]
         public void ViewRobotAtTarget_FollowsTheSelectedTargetUntilTurnedOff()
         {
-            HostSession host = ThreeMoves("exec ViewRobotAtTarget", "select T10", "idle",
-                "target T10 700 0 400", "wobj wobj0 0 100 0", "idle");
+            HostSession host = ThreeMoves("exec ViewRobotAtTarget", "select T10",
+                "target T10 700 0 400", "wobj wobj0 0 100 0");
             Assert.True(Near(Tcp(host), new Vector3(0.7, 0.1, 0.4)));
 
-            host.Run("exec ViewRobotAtTarget", "select T20", "idle");
+            host.Run("exec ViewRobotAtTarget", "select T20");
 
             Assert.True(Near(Tcp(host), new Vector3(0.7, 0.1, 0.4)));
         }

@@ -12,7 +12,7 @@ namespace ElementCommands.Tests
         private const string Rob1 = "combo ActiveTaskCombo \"Controller1 T_ROB1\"", Rob2 = "combo ActiveTaskCombo \"Controller1 T_ROB2\"";
 
         /// <summary>T_ROB1 active with tool tGun, targets T1..T3, joint targets J1, J2, Path_10 (SetDO, SetBrush), Path_20; Other in T_ROB2.</summary>
-        private static HostSession Station(params string[] lines) => new HostSession(new[] { Rob2, "idle", "target Other 600 0 500", Rob1, "idle",
+        private static HostSession Station(params string[] lines) => new HostSession(new[] { Rob2, "target Other 600 0 500", Rob1,
             "tool tGun 0 0 100", "select tGun", "exec SetAsActiveTool", "target T1 600 0 400", "target T2 600 200 400", "target T3 700 200 400",
             "jointtarget J1 10 500 400 0 90 0", "jointtarget J2 20 500 400 0 90 0", "path Path_10", "path Path_20",
             "action Path_10 SetDO Signal=do1 Value=1", "action Path_10 SetBrush BrushNumber=2" }.Concat(lines).ToArray());
@@ -43,7 +43,7 @@ namespace ElementCommands.Tests
         public void TeachMoveInstruction_AppendsAMoveFromTheActiveTemplate_MoveAbsJForAJointTemplate()
         {
             HostSession host = Station("select Path_10", "exec SetAsActivePath", "answer Yes", "exec TeachMoveInstruction",
-                "popup MoveJ \"MoveJ (Default : MoveAbsJ)\"", "jog 30 600 500 0 90 0", "answer Yes", "exec TeachMoveInstruction");
+                "popup MoveJ \"MoveAbsJ (MoveAbsJ : MoveAbsJ)\"", "jog 30 600 500 0 90 0", "answer Yes", "exec TeachMoveInstruction");
 
             Assert.Equal(new[] { "SetDO", "SetBrush", "MoveJ Target_10 tGun", "MoveAbsJ JointTarget_1 tGun" }, Program(host.Task, "Path_10"));
             Assert.Equal(30, ((RsJointTarget)host.Task.DataDeclarations["JointTarget_1"]).GetRobotAxes(false).Rax_1, 6);
@@ -52,7 +52,7 @@ namespace ElementCommands.Tests
         [Fact]
         public void CreatePath_AddsAUniquelyNamedPathMadeActiveAndSelected()
         {
-            HostSession host = new HostSession(Rob1, "idle", "exec CreatePath", "path Path_25", "exec CreatePath");
+            HostSession host = new HostSession(Rob1, "exec CreatePath", "path Path_25", "exec CreatePath");
 
             Assert.Equal(new[] { "Path_10", "Path_25", "Path_35" }, host.Task.PathProcedures.Select(p => p.Name));
             Assert.Equal(new object[] { host.Task.PathProcedures["Path_35"] }, host.Selected);
@@ -62,7 +62,7 @@ namespace ElementCommands.Tests
         [Fact]
         public void CreateNewPathWithTargets_MovesToEachSelectedTargetInOrder_InTheirTask()
         {
-            HostSession host = Station(Rob2, "idle", "target O2 600 100 500", Rob1, "idle", "select O2 Other", "answer Yes", "answer Yes",
+            HostSession host = Station(Rob2, "target O2 600 100 500", Rob1, "select O2 Other", "answer Yes", "answer Yes",
                 "exec CreateNewPathWithTargets");
 
             RsPathProcedure path = Task(host, "T_ROB2").PathProcedures.Single();
@@ -135,7 +135,7 @@ namespace ElementCommands.Tests
         [InlineData("TeachMoveInstruction", "Controller1 T_ROB1", false, "no active path")]
         public void Teach_ShowsAnErrorAndCreatesNothing(string command, string task, bool noWorkObject, string error)
         {
-            HostSession host = new HostSession($"combo ActiveTaskCombo \"{task}\"", "idle");
+            HostSession host = new HostSession($"combo ActiveTaskCombo \"{task}\"");
             if (noWorkObject)
                 host.Task.DataDeclarations.Remove(host.Task.ActiveWorkObject);
             host.Run("answer Yes", "exec " + command);
@@ -152,7 +152,7 @@ namespace ElementCommands.Tests
             Options.SetValue("RobotStudio", "Rapid.NotificationDefaultDataUsage", notify);
             try
             {
-                HostSession host = new HostSession(Rob1, "idle", "answer Yes", "exec TeachTarget");
+                HostSession host = new HostSession(Rob1, "answer Yes", "exec TeachTarget");
 
                 Assert.Equal(notify, host.Output.Contains("tool0 and wobj0 is not recommended"));
                 Assert.Single(host.Task.Targets);

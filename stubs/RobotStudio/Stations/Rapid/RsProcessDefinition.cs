@@ -29,10 +29,9 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// <summary>Named values of the process, such as "Private" (not offered to the user).</summary>
         public RsAttributeCollection Attributes { get; private set; }
 
-        /// <summary>The name of the instruction that the process moves with for the motion type (its active template first), or null.</summary>
+        /// <summary>The name of the instruction that the process moves with for the motion type, or null.</summary>
         public string GetMoveInstructionDescriptionName(MotionType motionType)
-            => new[] { ActiveProcessTemplate }.Concat(ProcessTemplates)
-                .Select(t => t?.GetTemplate(motionType)).FirstOrDefault(t => t != null)?.Name;
+            => ProcessTemplates.Select(t => t.GetTemplate(motionType)).FirstOrDefault(t => t != null)?.Name;
 
         public override ProjectObject Copy()
         {
