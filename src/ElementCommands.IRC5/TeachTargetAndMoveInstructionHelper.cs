@@ -253,7 +253,7 @@ namespace ValleTia.ElementCommands
                         Options.SetValue("RobotStudio", "Rapid.NotificationDefaultDataUsage", false);
                     }
 
-                    if (result == MessageBoxExButtons.Cancel)
+                    if (result == MessageBoxExButtons.No_Cancel)
                     {
                         return;
                     }

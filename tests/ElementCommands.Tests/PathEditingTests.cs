@@ -38,9 +38,11 @@ namespace ElementCommands.Tests
         }
 
         [Fact]
-        public void ConvertToMoveC_ReplacesTwoFollowingMovesWithOneCircularMove()
+        public void ConvertToMoveC_ReplacesTwoFollowingMovesWithOneCircularMove_WhenTheTemplateHasOne()
         {
-            HostSession host = Session("drop Path_10 Target_10 Target_20 Target_30", "select Path_10/2 Path_10/3", "exec ConvertToMoveC");
+            HostSession host = Session("drop Path_10 Target_10 Target_20 Target_30", "select Path_10/2 Path_10/3", "popup MoveJ \"MoveAbsJ (MoveAbsJ : MoveAbsJ)\"");
+            Assert.False(CommandBarButton.FromID("ConvertToMoveC").UpdateState().Enabled);
+            host.Run("popup MoveAbsJ \"MoveJ (Move : Default)\"", "exec ConvertToMoveC");
 
             Assert.Equal(new[] { "MoveJ Target_10 z50 Pen wobj0", "MoveC Target_20 Target_30 z50 Pen wobj0" }, Path(host, "Path_10"));
             Assert.Contains("Move instructions converted to a circular move instruction.", host.Log);
@@ -58,9 +60,9 @@ namespace ElementCommands.Tests
         }
 
         [Fact]
-        public void ReduceZonesPath_GivesEachMoveTheLargestZoneThatFitsItsNeighbours()
+        public void ReduceZonesPath_GivesEachMoveTheLargestZoneThatFitsItsNeighboursInTheWorld()
         {
-            HostSession host = Session("path Path_20", "drop Path_10 Target_10 Target_20 Target_30", "drop Path_20 Target_10 Target_30",
+            HostSession host = Session("path Path_20", "target Target_21 520 0 400 Wobj_A", "drop Path_10 Target_10 Target_21 Target_30", "drop Path_20 Target_10 Target_30",
                 "select Path_10 Path_20", "exec ReduceZonesPath");
 
             Assert.Equal(new[] { "z20", "z20", "z50" }, Path(host, "Path_10").Select(i => i.Split(' ')[2]));
@@ -101,6 +103,17 @@ namespace ElementCommands.Tests
             Assert.Equal(new[] { "MoveJ VirtualTarget_10 z50 Pen wobj0", "MoveJ VirtualTarget_20 z50 Pen wobj0" }, Path(host, "Path_10"));
             AssertAt(new Vector3(0.6 * System.Math.Cos(System.Math.PI / 9), 0.6 * System.Math.Sin(System.Math.PI / 9), 0.8), host.Task.Targets["VirtualTarget_10"].Transform.GlobalMatrix);
             Assert.Contains("Path reversed.", host.Log);
+        }
+
+        [Fact]
+        public void ReversePath_PutsSetBrushAfterItsMoveWithThePreviousBrushNumber_AroundAJointTargetMove()
+        {
+            HostSession host = Session("drop Path_10 Target_10 Target_20", "answer OK 1", "answer Yes", "drop Path_10 JT_1",
+                "action Path_10 SetBrush BrushNumber=1", "answer OK 1", "drop Path_10 Target_30", "action Path_10 SetBrush BrushNumber=2",
+                "drop Path_10 Target_40", "select Path_10", "exec ReversePath");
+
+            Assert.Equal(new[] { "MoveJ Target_40 z50 Pen Wobj_A", "SetBrush 1", "MoveJ Target_30 z50 Pen wobj0", "SetBrush 0",
+                "MoveJ VirtualTarget_10 z50 Pen wobj0", "MoveJ Target_20 z50 Pen wobj0", "MoveJ Target_10 z50 Pen wobj0" }, Path(host, "Path_10"));
         }
 
         [Theory]

@@ -145,17 +145,19 @@ namespace ElementCommands.Tests
         }
 
         [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void TeachTarget_WithDefaultData_AsksFirstOnlyWhenTheNotificationIsOn(bool notify)
+        [InlineData(true, "Yes", 1)]
+        [InlineData(false, "Yes", 1)]
+        [InlineData(true, "No", 0)]
+        public void TeachTarget_WithDefaultData_AsksFirstOnlyWhenTheNotificationIsOn(bool notify, string answer, int targets)
         {
             Options.SetValue("RobotStudio", "Rapid.NotificationDefaultDataUsage", notify);
             try
             {
-                HostSession host = new HostSession(Rob1, "answer Yes", "exec TeachTarget");
+                HostSession host = new HostSession(Rob1, "answer " + answer, "exec TeachTarget");
 
                 Assert.Equal(notify, host.Output.Contains("tool0 and wobj0 is not recommended"));
-                Assert.Single(host.Task.Targets);
+                Assert.DoesNotContain("error", host.Output);
+                Assert.Equal(targets, host.Task.Targets.Count);
             }
             finally
             {

@@ -101,8 +101,8 @@ namespace ValleTia.ElementCommands
         }
 
         /// <summary>
-        /// The two selected move instructions in path order, when they follow each other in one path
-        /// and both move to a target of the same work object; else null.
+        /// The two selected move instructions in path order, when they follow each other in one path,
+        /// both move to a target of the same work object and the active process template has a circular move; else null.
         /// </summary>
         static RsMoveInstruction[] GetMoves(out RsPathProcedure path, out ElementCommandServices.GeometricData first, out ElementCommandServices.GeometricData second)
         {
@@ -122,6 +122,8 @@ namespace ValleTia.ElementCommands
                 return null;
 
             RsTask task = path.Parent as RsTask;
+            if (task.ActiveProcessDefinition?.ActiveProcessTemplate?.GetTemplate(MotionType.Circular) == null)
+                return null;
             first = ElementCommandServices.GetGeometricData(task, moves[0], path.ModuleName);
             second = ElementCommandServices.GetGeometricData(task, moves[1], path.ModuleName);
             if (first.toPoint == null || second.toPoint == null || first.wobj != second.wobj)

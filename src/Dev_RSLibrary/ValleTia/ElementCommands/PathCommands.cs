@@ -117,7 +117,7 @@ namespace ValleTia.ElementCommands
 
                 ABB.Robotics.Math.Vector3 pos;
                 if (declaration.Item1 != null)
-                    pos = declaration.Item1.Frame.Translation;
+                    pos = declaration.Item1.Frame.GlobalMatrix.Translation;
                 else if(declaration.Item5 != null)
                     pos = ((IGfxObject)declaration.Item5).Gfx.GlobalMatrix.Translation;
                 else return;
@@ -126,7 +126,7 @@ namespace ValleTia.ElementCommands
                 {
                     double maxLeft = double.MaxValue;
                     if (declarations[index - 1].Item1 != null)
-                        maxLeft = (pos - declarations[index - 1].Item1.Frame.Translation).Length() / 2.0;
+                        maxLeft = (pos - declarations[index - 1].Item1.Frame.GlobalMatrix.Translation).Length() / 2.0;
                     else if(declarations[index - 1].Item5 != null)
                         maxLeft = (pos - ((IGfxObject)declarations[index - 1].Item5).Gfx.GlobalMatrix.Translation).Length() / 2.0;
                     zoneMax = maxLeft;
@@ -135,7 +135,7 @@ namespace ValleTia.ElementCommands
                 {
                     double maxRight = double.MaxValue;
                     if (declarations[index + 1].Item1 != null)
-                        maxRight = (pos - declarations[index + 1].Item1.Frame.Translation).Length() / 2.0;
+                        maxRight = (pos - declarations[index + 1].Item1.Frame.GlobalMatrix.Translation).Length() / 2.0;
                     else if (declarations[index + 1].Item5 != null)
                         maxRight = (pos - ((IGfxObject)declarations[index + 1].Item5).Gfx.GlobalMatrix.Translation).Length() / 2.0;
                     zoneMax =  maxRight < zoneMax ? maxRight : zoneMax;

@@ -296,7 +296,7 @@ namespace ValleTia.ElementCommands
                         {
                             if (!instruction.IsJointTarget)
                             {
-                                RsMoveInstruction moveInstructionCartesian = (RsMoveInstruction)instructions[indexOfMoveInstructionToClonePosition];
+                                RsMoveInstruction moveInstructionCartesian = instructions.OfType<RsMoveInstruction>().ElementAt(indexOfMoveInstructionToClonePosition);
                                 RsInstructionTemplate instructionTemplateCartesian = moveInstructionCartesian.GetProcessTemplate().GetTemplate(MotionType.Joint);
                                 if (instructionTemplateCartesian != null)
                                 {
@@ -327,7 +327,7 @@ namespace ValleTia.ElementCommands
                         indexOfMoveInstructionToClonePosition = index != 0 ? moveInstructionInfo.Count - index : 0;
                     }
                   
-                    RsMoveInstruction newMoveInstruction = (RsMoveInstruction)instructions[indexOfMoveInstructionToClonePosition].Copy();
+                    RsMoveInstruction newMoveInstruction = (RsMoveInstruction)instructions.OfType<RsMoveInstruction>().ElementAt(indexOfMoveInstructionToClonePosition).Copy();
                     instructions.Insert(instructions.IndexOf(moveInstruction) + 1, newMoveInstruction);
                     instructions.Remove(moveInstruction);
                     moveInstruction = newMoveInstruction;
