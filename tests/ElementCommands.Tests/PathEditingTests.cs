@@ -117,7 +117,8 @@ namespace ElementCommands.Tests
         }
 
         [Theory]
-        [InlineData("drop Path_10 Target_10;action Path_10 SetDO Signal=do1 Value=1;drop Path_10 Target_20;answer No", "action instructions that will be removed. Continue?", "Reverse path cancelled.")]
+        [InlineData("drop Path_10 Target_10;action Path_10 SetBrush BrushNumber=1;drop Path_10 Target_20;action Path_10 SetDO Signal=do1 Value=1;drop Path_10 Target_30;answer No",
+            "action instructions that will be removed. Continue?", "Reverse path cancelled.")]
         [InlineData("drop Path_10 Target_10 Target_20;remove zone;answer OK", "No zone parameter was found in instruction MoveJ.", "Failed to reverse the path.")]
         public void ReversePath_LeavesThePathWhenRefusedOrImpossible(string lines, string shown, string logged)
         {

@@ -116,6 +116,19 @@ namespace ElementCommands.Tests
             Assert.Contains("2 move instructions created.", host.Log);
         }
 
+        [Fact]
+        public void Drop_ThatFailsPartway_LeavesThePathAndTheActiveTemplateAsTheyWere()
+        {
+            HostSession host = Station();
+            var arguments = host.Task.ProcessDefinitions["MoveAbsJ"].ProcessTemplates[0].InstructionTemplates[0].InstructionArguments;
+            arguments.Remove(arguments["ToJointPos"]);
+            host.Run("answer OK 1", "drop Path_10 T1 J1");
+
+            Assert.Equal(new[] { "SetDO", "SetBrush" }, Program(host.Task, "Path_10"));
+            Assert.Equal("Move", host.Task.ActiveProcessDefinition.Name);
+            Assert.Contains("Failed to create the instruction.", host.Log);
+        }
+
         [Theory]
         [InlineData("Path_10 Path_20")]
         [InlineData("T1 T2")]

@@ -36,7 +36,7 @@ namespace ABB.Robotics.RobotStudio
         public virtual string Name
         {
             get => name;
-            set { name = value; OnChanged(nameof(Name)); }
+            set { Changing(); name = value; OnChanged(nameof(Name)); }
         }
 
         public virtual string DisplayName => Name;
@@ -73,6 +73,9 @@ namespace ABB.Robotics.RobotStudio
             return copy;
         }
 
+        /// <summary>Called before this object changes: an open undo step keeps what it was.</summary>
+        protected internal void Changing() => Project.UndoContext.Changing(this);
+
         /// <summary>Raises <see cref="ProjectObjectChanged"/> for this object.</summary>
         protected internal void OnChanged(string propertyName,
             ProjectObjectChangeType changeType = ProjectObjectChangeType.Attribute)
@@ -101,7 +104,7 @@ namespace ABB.Robotics.RobotStudio
         public T this[int index]
         {
             get => items[index];
-            set { Detach(items[index]); Attach(value); items[index] = value; Changed(); }
+            set { Changing(); Detach(items[index]); Attach(value); items[index] = value; Changed(); }
         }
 
         /// <summary>The item with this name, or null.</summary>
@@ -113,6 +116,7 @@ namespace ABB.Robotics.RobotStudio
 
         public virtual void Insert(int index, T item)
         {
+            Changing();
             Attach(item);
             items.Insert(index, item);
             Changed();
@@ -120,8 +124,10 @@ namespace ABB.Robotics.RobotStudio
 
         public virtual bool Remove(T item)
         {
-            if (!items.Remove(item))
+            if (!items.Contains(item))
                 return false;
+            Changing();
+            items.Remove(item);
             Detach(item);
             Changed();
             return true;
@@ -146,14 +152,23 @@ namespace ABB.Robotics.RobotStudio
         {
             if (item.Parent != null && item.Parent != Owner)
                 throw new InvalidOperationException($"{item.Name} already belongs to {item.Parent.Name}");
+            item.Changing();
             item.Parent = Owner;
         }
 
         private void Detach(T item)
         {
+            item.Changing();
             if (item.Parent == Owner)
                 item.Parent = null;
             item.OnChanged(nameof(ProjectObject.Parent), ProjectObjectChangeType.Deleted);
+        }
+
+        /// <summary>Called before the items change: an open undo step keeps what they were.</summary>
+        private void Changing()
+        {
+            T[] before = items.ToArray();
+            Project.UndoContext.Changing(() => { items.Clear(); items.AddRange(before); });
         }
 
         private void Changed() => Owner?.OnChanged(typeof(T).Name, ProjectObjectChangeType.ChildModified);

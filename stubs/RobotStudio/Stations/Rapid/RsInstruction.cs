@@ -59,6 +59,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             get => value;
             set
             {
+                Changing();
                 this.value = value;
                 if (!string.IsNullOrEmpty(value))
                     enabled = true;
@@ -70,7 +71,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public bool Enabled
         {
             get => enabled;
-            set { enabled = value; OnChanged(nameof(Enabled)); }
+            set { Changing(); enabled = value; OnChanged(nameof(Enabled)); }
         }
 
         public override string DisplayName => string.IsNullOrEmpty(value) ? Name : Name + ":=" + value;

@@ -49,6 +49,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             }
             if (convertFromSI)
                 axes = ConvertAxes(axes, types, true);
+            Changing();
             RobotAxisValues.SetAxisValues(ref robotAxes, axes);
             OnChanged("RobotAxes");
         }
@@ -60,6 +61,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// <summary>Sets the external axis values, given in SI units when <paramref name="convertFromSI"/>, else in RAPID units.</summary>
         public void SetExternalAxes(ExternalAxisValues values, bool convertFromSI)
         {
+            Changing();
             externalAxes = convertFromSI ? ConvertExternalAxes(values, true) : values;
             OnChanged("ExternalAxes");
         }

@@ -101,6 +101,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         {
             if (template == null)
                 throw new ArgumentNullException(nameof(template));
+            Changing();
             RsProcessTemplate processTemplate = template.Parent as RsProcessTemplate;
             processTemplateName = processTemplate?.Name;
             processDefinitionName = processTemplate?.Parent?.Name;

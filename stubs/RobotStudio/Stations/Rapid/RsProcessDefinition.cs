@@ -23,7 +23,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public RsProcessTemplate ActiveProcessTemplate
         {
             get => activeProcessTemplate != null && activeProcessTemplate.Parent == this ? activeProcessTemplate : null;
-            set { activeProcessTemplate = value; OnChanged(nameof(ActiveProcessTemplate)); }
+            set { Changing(); activeProcessTemplate = value; OnChanged(nameof(ActiveProcessTemplate)); }
         }
 
         /// <summary>Named values of the process, such as "Private" (not offered to the user).</summary>
@@ -62,7 +62,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public MotionType ActiveMotionType
         {
             get => activeMotionType ?? InstructionTemplates.FirstOrDefault()?.MotionType ?? MotionType.Joint;
-            set { activeMotionType = value; OnChanged(nameof(ActiveMotionType)); }
+            set { Changing(); activeMotionType = value; OnChanged(nameof(ActiveMotionType)); }
         }
 
         /// <summary>The instruction template of the motion type, or null.</summary>

@@ -28,13 +28,13 @@ namespace ABB.Robotics.RobotStudio.Stations
         public ConfigurationData ConfigurationData
         {
             get => configurationData;
-            set { configurationData = value; OnChanged(nameof(ConfigurationData)); }
+            set { Changing(); configurationData = value; OnChanged(nameof(ConfigurationData)); }
         }
 
         public ConfigurationStatus ConfigurationStatus
         {
             get => configurationStatus;
-            set { configurationStatus = value; OnChanged(nameof(ConfigurationStatus)); }
+            set { Changing(); configurationStatus = value; OnChanged(nameof(ConfigurationStatus)); }
         }
 
         /// <summary>The external axis values, in SI units (radians, metres) when <paramref name="convertToSI"/>, else RAPID units.</summary>
@@ -44,6 +44,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         /// <summary>Sets the external axis values, given in SI units when <paramref name="convertFromSI"/>, else in RAPID units.</summary>
         public void SetExternalAxes(ExternalAxisValues values, bool convertFromSI)
         {
+            Changing();
             externalAxes = convertFromSI ? ConvertExternalAxes(values, true) : values;
             OnChanged("ExternalAxes");
         }

@@ -29,6 +29,8 @@ namespace ABB.Robotics.RobotStudio.Stations
             get => robTarget;
             set
             {
+                Changing();
+                value?.Changing();
                 robTarget = value;
                 if (value != null)
                     value.FrameTarget = this;
@@ -40,7 +42,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public RsWorkObject WorkObject
         {
             get => workObject;
-            set { workObject = value; OnChanged(nameof(WorkObject)); }
+            set { Changing(); workObject = value; OnChanged(nameof(WorkObject)); }
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public bool RobotHold
         {
             get => robotHold;
-            set { robotHold = value; OnChanged(nameof(RobotHold)); }
+            set { Changing(); robotHold = value; OnChanged(nameof(RobotHold)); }
         }
 
         public override ProjectObject Copy()

@@ -51,14 +51,14 @@ namespace ABB.Robotics.RobotStudio.Stations
         public SystemState SystemState
         {
             get => systemState;
-            set { systemState = value; OnChanged(nameof(SystemState)); }
+            set { Changing(); systemState = value; OnChanged(nameof(SystemState)); }
         }
 
         /// <summary>The folder of the controller's system; its last part is the system's name.</summary>
         public string SystemPath
         {
             get => systemPath;
-            set { systemPath = value; OnChanged(nameof(SystemPath)); }
+            set { Changing(); systemPath = value; OnChanged(nameof(SystemPath)); }
         }
 
         public RsMechanicalUnit[] FindMechanicalUnitsByMechanism(Mechanism mechanism)

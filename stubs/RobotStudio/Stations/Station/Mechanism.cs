@@ -105,6 +105,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             if (RobotKinematics.Distance(values, jointValues) < 1e-24)
                 return true; // already there: nothing changes
             Matrix4 carry = RobotKinematics.Forward(values) * Inverse(RobotKinematics.Forward(jointValues));
+            Changing();
             jointValues = (double[])values.Clone();
             foreach (GraphicComponent component in GraphicComponents)
                 component.Transform.Matrix = carry * component.Transform.Matrix; // the components ride on the flange
