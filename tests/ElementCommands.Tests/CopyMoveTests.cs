@@ -68,6 +68,20 @@ namespace ElementCommands.Tests
             Assert.Equal(2500, GlobalX(r2, "Wobj_1"));
         }
 
+        [Theory]
+        [InlineData("select T_ROB1", "CopyTaskContentList IRB_B/T_ROB2", true)]
+        [InlineData("select T_ROB1", "MoveTaskContentList IRB_B/T_ROB2", false)]
+        [InlineData("select Path_10 Path_20", "CopyPathToTaskList Controller1/T_ROB2", true)]
+        [InlineData("select Path_10 Path_20", "MovePathToTaskList Controller1/T_ROB2", false)]
+        public void PathsArriveWithTheCallsBetweenThem(string select, string group, bool copy)
+        {
+            host = new HostSession(Rob1).Run("path Path_20", "select Path_20", "group InsertPathCallGroup Path_10", select, "answer No", "group " + group);
+
+            Assert.IsType<RsPathCallInstruction>(T("T_ROB2").PathProcedures["Path_20"].Instructions.Single());
+            Assert.Equal(2, T("T_ROB2").PathProcedures["Path_10"].Instructions.Count);
+            Assert.Equal(copy ? new[] { "Path_10", "Path_20" } : new string[0], T("T_ROB1").PathProcedures.Select(p => p.Name));
+        }
+
         [Fact]
         public void MoveWorkobjectToTaskList_MovesItsTargetsAndRemovesTheirInstructions()
         {

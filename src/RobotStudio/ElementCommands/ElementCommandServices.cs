@@ -704,7 +704,7 @@ namespace ValleTia.ElementCommands
             {
                 foreach (RsInstruction inst in pathProcedure.Instructions)
                 {
-                    if (!d.ContainsKey(inst.Name))
+                    if (!d.ContainsKey(inst.Name) && !(inst is RsPathCallInstruction))
                     {
                         names.Add(inst.Name);
                     }
@@ -867,19 +867,19 @@ namespace ValleTia.ElementCommands
         }
 
         // Used in drag and drop in the same station with different parent tasks
-        internal static void MovePathProcedureToTask(RsTask targetTask, RsPathProcedure pathToMove)
+        internal static void MovePathProcedureToTask(RsTask targetTask, RsPathProcedure pathToMove, IEnumerable<RsPathProcedure> movingAlong = null)
         {
             SetUniqueNameInTask(targetTask, pathToMove);
             RsTask task = pathToMove.Parent as RsTask;
             if (task != null)
             {
-                RemoveReferencesToProcedures(new List<RsPathProcedure> { pathToMove });
+                RemoveReferencesToProcedures(new List<RsPathProcedure> { pathToMove }, movingAlong);
                 task.PathProcedures.Remove(pathToMove);
             }
             targetTask.PathProcedures.Add(pathToMove);
         }
 
-        public static void RemoveReferencesToProcedures(IEnumerable<RsPathProcedure> calledProcedures)
+        public static void RemoveReferencesToProcedures(IEnumerable<RsPathProcedure> calledProcedures, IEnumerable<RsPathProcedure> movingAlong = null)
         {
             if ((calledProcedures == null) || (calledProcedures.Count() == 0))
             {
@@ -887,7 +887,7 @@ namespace ValleTia.ElementCommands
             }
             var calledInstructions = calledProcedures.Select(p => p.Parent).OfType<RsTask>() // Get all tasks of the procedures
                 .Distinct() // Only handle each task once
-                .SelectMany(t => t.PathProcedures) // Get all procedures
+                .SelectMany(t => t.PathProcedures.Except(movingAlong ?? new RsPathProcedure[0])) // Get all procedures but those that move along
                 .SelectMany(p => p.Instructions) // Get all instructions
                 .OfType<RsPathCallInstruction>()
                 .Where(i => calledProcedures.Contains(i.FindPathProcedure())).ToArray();

@@ -62,9 +62,10 @@ namespace ValleTia.StationLogic
         public static void MoveTaskContent(RsTask fromTask, RsTask toTask, InterTaskTranslation translation)
         {
             // Paths first: moving data removes the instructions in the source task that use it.
-            foreach (RsPathProcedure path in fromTask.PathProcedures.ToArray())
+            RsPathProcedure[] paths = fromTask.PathProcedures.ToArray();
+            foreach (RsPathProcedure path in paths)
             {
-                ElementCommandServices.MovePathProcedureToTask(toTask, path);
+                ElementCommandServices.MovePathProcedureToTask(toTask, path, paths);
             }
             foreach (RsTarget target in fromTask.Targets.Where(IsInDefaultWorkObject).ToArray())
             {

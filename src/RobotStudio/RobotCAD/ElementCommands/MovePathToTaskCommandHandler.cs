@@ -45,6 +45,8 @@ namespace ValleTia.ElementCommands
             {
                 foreach (RsInstruction inst in sourcePath.Instructions)
                 {
+                    if (inst is RsPathCallInstruction)
+                        continue;
                     vidNames.Add(inst.Name);
                     if (!hasMove)
                         hasMove = inst is RsMoveInstruction;
@@ -80,7 +82,7 @@ namespace ValleTia.ElementCommands
                     }
                     else
                     {
-                        ElementCommandServices.MovePathProcedureToTask(targetTask, path);
+                        ElementCommandServices.MovePathProcedureToTask(targetTask, path, sourcePaths);
                         movedPath = path;
                     }
 
