@@ -32,13 +32,19 @@ namespace ValleTia.ElementCommands
 			}
 		}
 
-		/// <summary>True when the selection holds only targets, or only joint targets, of one task.</summary>
+		/// <summary>
+		/// True when the selection holds only targets, or only joint targets, of one task.
+		/// </summary>
 		public bool TargetsValid { get; }
 
-		/// <summary>The task of the targets.</summary>
+		/// <summary>
+		/// The task of the targets.
+		/// </summary>
 		public RsTask Task { get; }
 
-		/// <summary>The module of the targets when they are all local to it; else null.</summary>
+		/// <summary>
+		/// The module of the targets when they are all local to it; else null.
+		/// </summary>
 		public string LocalModuleName { get; }
 	}
 }

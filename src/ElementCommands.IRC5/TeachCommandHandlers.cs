@@ -11,28 +11,35 @@ namespace ValleTia.ElementCommands
     {
         public static void Register()
         {
-            Register("TeachTarget", true);
+            Register("TeachTarget");
         }
 
         /// <summary>
-        /// Hooks the command 'id' to teach a target, or a target and a move instruction.
+        /// Hooks the command 'id' to teach a target (TeachTarget), or a target and a move instruction.
         /// </summary>
-        internal static void Register(string id, bool justTarget)
+        internal static void Register(string id)
         {
             CommandBarButton cmd = CommandBarButton.FromID(id);
-            cmd.UpdateCommandUI += (sender, e) => e.Enabled = Station.ActiveStation != null;
-            cmd.ExecuteCommand += (sender, e) =>
+            cmd.UpdateCommandUI += cmd_UpdateCommandUI;
+            cmd.ExecuteCommand += cmd_ExecuteCommand;
+        }
+
+        static void cmd_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
+        {
+            e.Enabled = Station.ActiveStation != null;
+        }
+
+        static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
+        {
+            Project.UndoContext.BeginUndoStep(CommandBarButton.FromID(e.Id).Caption);
+            try
             {
-                Project.UndoContext.BeginUndoStep(CommandBarButton.FromID(e.Id).Caption);
-                try
-                {
-                    new TeachTargetAndMoveInstructionHelper().TeachTargetOrMoveInstruction(justTarget);
-                }
-                finally
-                {
-                    Project.UndoContext.EndUndoStep();
-                }
-            };
+                new TeachTargetAndMoveInstructionHelper().TeachTargetOrMoveInstruction(e.Id == "TeachTarget");
+            }
+            finally
+            {
+                Project.UndoContext.EndUndoStep();
+            }
         }
     }
 
@@ -43,7 +50,7 @@ namespace ValleTia.ElementCommands
     {
         public static void Register()
         {
-            TeachTargetCommandHandler.Register("TeachMoveInstruction", false);
+            TeachTargetCommandHandler.Register("TeachMoveInstruction");
         }
     }
 }

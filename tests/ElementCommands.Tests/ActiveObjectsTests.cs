@@ -21,12 +21,7 @@ namespace ElementCommands.Tests
             host.Run("select T_ROB2", "exec SetAsActiveTask");
 
             Assert.Equal("T_ROB2", host.Task.Name);
-        }
-
-        [Fact]
-        public void SetAsActive_IsDisabledForAnotherKindOfObject()
-        {
-            FindCommandsTests.PathWithMoves().Run("select Target_10");
+            host.Run("select Target_10");
             Assert.False(State("SetAsActiveTool").Enabled || State("SetAsActiveWorkObject").Enabled
                 || State("SetAsActivePath").Enabled || State("SetAsActiveTask").Enabled);
         }

@@ -52,6 +52,8 @@ namespace ElementCommands.Tests
             Assert.Equal("Target_20", Arg("T_ROB1", "Path_10", 0, "ToPoint"));
             Assert.Contains("1 targets moved to wobj0.", host.Log);
             Assert.Contains(host.Log, l => l.StartsWith("The tasks have different robot models."));
+            host.Run("select Path_10");
+            Assert.Empty(Items("MoveTargetToWorkobjectList"));
         }
 
         [Fact]
@@ -66,6 +68,8 @@ namespace ElementCommands.Tests
             Assert.Equal(new[] { 0, 0, predefined }, new[] { r1.PathProcedures.Count, r1.Targets.Count, r1.DataDeclarations.Count });
             Assert.Equal(new[] { 2, 2, predefined + 5 }, new[] { r2.PathProcedures["Path_10"].Instructions.Count, r2.Targets.Count, r2.DataDeclarations.Count });
             Assert.Equal(2500, GlobalX(r2, "Wobj_1"));
+            host.Run("select Target_10");
+            Assert.Empty(Items("MoveTaskContentList"));
         }
 
         [Theory]
@@ -85,7 +89,11 @@ namespace ElementCommands.Tests
         [Fact]
         public void MoveWorkobjectToTaskList_MovesItsTargetsAndRemovesTheirInstructions()
         {
-            Session("select Wobj_1", "answer No", "group MoveWorkobjectToTaskList Controller1/T_ROB2");
+            Session("select wobj0");
+            Assert.Empty(Items("MoveWorkobjectToTaskList"));
+            host.Run("select Wobj_1");
+            Assert.Contains("Controller1/T_ROB2", Items("MoveWorkobjectToTaskList"));
+            host.Run("answer No", "group MoveWorkobjectToTaskList Controller1/T_ROB2");
 
             RsTask r2 = T("T_ROB2");
             Assert.Null(T("T_ROB1").DataDeclarations["Wobj_1"]);
@@ -97,7 +105,11 @@ namespace ElementCommands.Tests
         [Fact]
         public void MoveTooldataToTaskList_RenamesAndRemovesTheInstructionsThatUsedIt()
         {
-            Session("select Tool_1", "group MoveTooldataToTaskList Controller1/T_ROB2");
+            Session("select tool0");
+            Assert.Empty(Items("MoveTooldataToTaskList"));
+            host.Run("select Tool_1");
+            Assert.Contains("Controller1/T_ROB2", Items("MoveTooldataToTaskList"));
+            host.Run("group MoveTooldataToTaskList Controller1/T_ROB2");
 
             Assert.Null(T("T_ROB1").DataDeclarations["Tool_1"]);
             Assert.NotNull(T("T_ROB2").DataDeclarations["Tool_2"]);
@@ -107,7 +119,11 @@ namespace ElementCommands.Tests
         [Fact]
         public void MovePathToTaskList_MovesThePathWithTheDataItUses()
         {
-            Session("select Path_10", "answer Yes", "group MovePathToTaskList Default");
+            Session("select Path_10 Target_10");
+            Assert.Empty(Items("MovePathToTaskList"));
+            host.Run("select Path_10");
+            Assert.Contains("Default", Items("MovePathToTaskList"));
+            host.Run("answer Yes", "group MovePathToTaskList Default");
 
             Assert.Null(T("T_ROB1").PathProcedures["Path_10"]);
             Assert.Equal(2, T("Default").PathProcedures["Path_10"].Instructions.Count);
@@ -120,24 +136,13 @@ namespace ElementCommands.Tests
         {
             Session("action Path_10 SetBrush BrushNumber=1", "select Path_10/1 Path_10/2");
             Assert.Equal(new[] { "Controller1/T_ROB2/Path_10", "Controller1/T_ROB2/Path_30" }, Items("MoveInstructionToPathList"));
-            host.Run("answer Yes", "answer No", "group MoveInstructionToPathList Controller1/T_ROB2/Path_30");
+            host.Run("select Target_10");
+            Assert.Empty(Items("MoveInstructionToPathList"));
+            host.Run("select Path_10/1 Path_10/2", "answer Yes", "answer No", "group MoveInstructionToPathList Controller1/T_ROB2/Path_30");
 
             Assert.Equal("SetBrush", T("T_ROB1").PathProcedures["Path_10"].Instructions.Single().Name);
             Assert.Equal(new[] { "Wobj_2", "Tool_2" }, new[] { Arg("T_ROB2", "Path_30", 1, "WObj"), Arg("T_ROB2", "Path_30", 1, "Tool") });
             Assert.Equal(2500, GlobalX(T("T_ROB2"), "Wobj_2"));
-        }
-
-        [Theory]
-        [InlineData("select Path_10", "MoveTargetToWorkobjectList")]
-        [InlineData("select Target_10", "CopyTaskContentList")]
-        [InlineData("select wobj0", "MoveWorkobjectToTaskList")]
-        [InlineData("select tool0", "MoveTooldataToTaskList")]
-        [InlineData("select Path_10 Target_10", "CopyPathToTaskList")]
-        [InlineData("select Target_10", "CopyInstructionToPathList")]
-        public void ListIsEmptyForAWrongSelection(string select, string id)
-        {
-            Session(select);
-            Assert.Empty(Items(id));
         }
 
         [Theory]
@@ -149,6 +154,8 @@ namespace ElementCommands.Tests
             T("T_ROB2").InstructionDescriptions.Remove(T("T_ROB2").InstructionDescriptions["SetDO"]);
             host.Run("answer OK", "group " + group);
 
+            Assert.Contains("The destination task is missing instruction descriptions", host.Output);
+            Assert.DoesNotContain("error", host.Output);
             Assert.Empty(T("T_ROB2").PathProcedures);
         }
 

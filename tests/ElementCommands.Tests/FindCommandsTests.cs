@@ -30,17 +30,11 @@ namespace ElementCommands.Tests
             HostSession host = PathWithMoves().Run("select Path_10", "exec FindTargetsFromMoveInstructions");
 
             Assert.Equal(new[] { "Target_10", "Target_20" }, host.Selected.Cast<RsTarget>().Select(t => t.Name).Distinct());
-        }
-
-        [Theory]
-        [InlineData("Path_20")]
-        [InlineData("Path_10 Pen")]
-        [InlineData("Target_10")]
-        public void FindTargetsFromMoveInstructions_IsDisabledForPathsWithoutMovesAndOtherObjects(string selection)
-        {
-            PathWithMoves().Run("select " + selection);
-
-            Assert.False(Enabled("FindTargetsFromMoveInstructions"));
+            foreach (string wrong in new[] { "Path_20", "Path_10 Pen", "Target_10" }) // a path without moves, other objects
+            {
+                host.Run("select " + wrong);
+                Assert.False(Enabled("FindTargetsFromMoveInstructions"), wrong);
+            }
         }
 
         [Fact]
@@ -50,12 +44,7 @@ namespace ElementCommands.Tests
 
             RsInstruction[] path = host.Task.PathProcedures["Path_10"].Instructions.ToArray();
             Assert.Equal(new[] { path[0], path[2] }, host.Selected);
-        }
-
-        [Fact]
-        public void FindMoveInstructionsFromTarget_NeedsOneTarget()
-        {
-            PathWithMoves().Run("select Target_10 Target_20");
+            host.Run("select Target_10 Target_20");
             Assert.False(Enabled("FindMoveInstructionsFromTarget"));
         }
 
@@ -66,12 +55,7 @@ namespace ElementCommands.Tests
                 "select Path_10/2", "exec FindPathFromPathCall");
 
             Assert.Equal(new object[] { host.Task.PathProcedures["Path_20"] }, host.Selected);
-        }
-
-        [Fact]
-        public void FindPathFromPathCall_IsDisabledForAMove()
-        {
-            PathWithMoves().Run("select Path_10/1");
+            host.Run("select Path_10/1");
             Assert.False(Enabled("FindPathFromPathCall"));
         }
 

@@ -20,28 +20,17 @@ namespace ElementCommands.Tests
         private static string[] Path(HostSession host, string name) => host.Task.PathProcedures[name].Instructions
             .Select(i => string.Join(" ", new[] { i.Name }.Concat(i.InstructionArguments.Where(a => a.Enabled && a.Name != "Speed").Select(a => a.Value)))).ToArray();
 
+        private static bool Enabled(string id) => CommandBarButton.FromID(id).UpdateState().Enabled;
+
         private static void AssertAt(Vector3 expected, Matrix4 pose) => Assert.True((pose.Translation - expected).Length() < 1e-6, pose.Translation.ToString());
-
-        [Theory]
-        [InlineData("ConvertToMoveC", "Path_10/1 Path_10/4")]
-        [InlineData("ConvertToMoveC", "Path_10/2 Path_10/3")]
-        [InlineData("ReduceZonesPath", "Path_10 Target_10")]
-        [InlineData("ReversePath", "Path_10/1 Path_10/3")]
-        [InlineData("RemoveUnusedTargets", "T_ROB1 Target_10")]
-        [InlineData("ConvertTargetToWorkobject", "Target_10 Target_20")]
-        [InlineData("ConvertFrameToWorkobject", "Target_10")]
-        public void Command_IsDisabledForOtherSelections(string id, string selection)
-        {
-            Session("drop Path_10 Target_10 Target_20", "action Path_10 SetDO Signal=do1 Value=1", "drop Path_10 Target_30", "select " + selection);
-
-            Assert.False(CommandBarButton.FromID(id).UpdateState().Enabled);
-        }
 
         [Fact]
         public void ConvertToMoveC_ReplacesTwoFollowingMovesWithOneCircularMove_WhenTheTemplateHasOne()
         {
-            HostSession host = Session("drop Path_10 Target_10 Target_20 Target_30", "select Path_10/2 Path_10/3", "popup MoveJ \"MoveAbsJ (MoveAbsJ : MoveAbsJ)\"");
-            Assert.False(CommandBarButton.FromID("ConvertToMoveC").UpdateState().Enabled);
+            HostSession host = Session("drop Path_10 Target_10 Target_20 Target_30", "select Path_10/1 Path_10/3");
+            Assert.False(Enabled("ConvertToMoveC"));
+            host.Run("select Path_10/2 Path_10/3", "popup MoveJ \"MoveAbsJ (MoveAbsJ : MoveAbsJ)\"");
+            Assert.False(Enabled("ConvertToMoveC"));
             host.Run("popup MoveAbsJ \"MoveJ (Move : Default)\"", "exec ConvertToMoveC");
 
             Assert.Equal(new[] { "MoveJ Target_10 z50 Pen wobj0", "MoveC Target_20 Target_30 z50 Pen wobj0" }, Path(host, "Path_10"));
@@ -68,6 +57,8 @@ namespace ElementCommands.Tests
             Assert.Equal(new[] { "z20", "z20", "z50" }, Path(host, "Path_10").Select(i => i.Split(' ')[2]));
             Assert.Contains("Path Path_10: zones reduced in 2 instructions, 1 unchanged.", host.Log);
             Assert.Contains("Path Path_20: no zones needed to be reduced.", host.Log);
+            host.Run("select Path_10 Target_10");
+            Assert.False(Enabled("ReduceZonesPath"));
         }
 
         [Fact]
@@ -92,6 +83,8 @@ namespace ElementCommands.Tests
             Assert.Equal(new[] { "MoveJ Target_10 z50 Pen wobj0", "MoveJ Target_30 z50 Pen wobj0", "MoveJ Target_20 z50 Pen wobj0",
                 "MoveJ VirtualTarget_10 z50 Pen wobj0" }, Path(host, "Path_10"));
             AssertAt(new Vector3(0.6, 0, 0.8), host.Task.Targets["VirtualTarget_10"].Transform.GlobalMatrix);
+            host.Run("select Path_10/1 Path_10/3");
+            Assert.False(Enabled("ReversePath"));
         }
 
         [Fact]
@@ -150,6 +143,8 @@ namespace ElementCommands.Tests
             Assert.Contains("Removed unused target JT_1.", host.Log);
             Assert.Contains("5 unused targets removed.", host.Log);
             Assert.Contains("No unused targets found.", host.Run("exec RemoveUnusedTargets").Log);
+            host.Run("select T_ROB1 Target_10");
+            Assert.False(Enabled("RemoveUnusedTargets"));
         }
 
         [Fact]
@@ -163,6 +158,8 @@ namespace ElementCommands.Tests
             Assert.Equal(new[] { "MoveJ Target_10 z50 Pen wobj0" }, Path(host, "Path_10"));
             Assert.Same(wobj, host.Task.ActiveWorkObject);
             Assert.Equal(new object[] { wobj }, host.Selected);
+            host.Run("select Target_10 Target_20");
+            Assert.False(Enabled("ConvertTargetToWorkobject"));
         }
 
         [Fact]
@@ -184,6 +181,8 @@ namespace ElementCommands.Tests
             Assert.Empty(host.Station.Frames);
             AssertAt(new Vector3(0.8, 0.3, 0.2), host.Task.ActiveWorkObject.UserFrame.GlobalMatrix);
             Assert.Equal(new object[] { host.Task.ActiveWorkObject }, host.Selected);
+            host.Run("select Target_10");
+            Assert.False(Enabled("ConvertFrameToWorkobject"));
         }
     }
 }

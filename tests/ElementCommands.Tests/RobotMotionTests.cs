@@ -42,15 +42,21 @@ namespace ElementCommands.Tests
         }
 
         [Theory]
-        [InlineData("jointtarget J 30 200 300 0 60 0", "select J", "exec JumpToJointTarget", true)]
-        [InlineData("jointtarget J 30 200 300 0 170 0", "select J", "exec JumpToJointTarget", false)]
-        [InlineData("target TFar 5000 0 400", "select TFar", "exec JumpToTarget", false)]
-        [InlineData("target TFar 5000 0 400", "exec ViewRobotAtTarget", "select TFar", false)]
-        public void Jump_MovesToAReachablePoint_WarnsOtherwise(string data, string first, string then, bool reachable)
+        [InlineData("jointtarget J 30 200 300 0 60 0", "select J", "exec JumpToJointTarget", null)]
+        [InlineData("jointtarget J 30 200 300 0 170 0", "select J", "exec JumpToJointTarget", "J is outside the joint limits.")]
+        [InlineData("target TFar 5000 0 400", "select TFar", "exec JumpToTarget", "No valid configurations found.")]
+        [InlineData("target TFar 5000 0 400", "exec ViewRobotAtTarget", "select TFar", "Target TFar cannot be reached with its configuration.")]
+        public void Jump_MovesToAReachablePoint_WarnsOtherwise(string data, string first, string then, string warning)
         {
             HostSession host = ThreeMoves(data, first, then);
-            Assert.Equal(reachable, host.Task.Mechanism.GetJointValues()[0] != 0);
-            Assert.Equal(!reachable, host.Log.Length > 1);
+            double[] joints = host.Task.Mechanism.GetJointValues().Select(v => System.Math.Round(v, 6)).ToArray();
+            if (warning == null)
+                Assert.Equal(((RsJointTarget)host.Task.DataDeclarations["J"]).GetRobotAxes(true).GetAxisValues().Select(v => System.Math.Round(v, 6)), joints);
+            else
+            {
+                Assert.Contains(warning, host.Log);
+                Assert.Equal(0, joints[0]);
+            }
         }
 
         [Fact]
@@ -80,12 +86,12 @@ namespace ElementCommands.Tests
         }
 
         [Theory]
-        [InlineData("wobj W1 100 0 0", "select W1", "exec SetAsActiveWorkObject")]
-        [InlineData("tool Brush 0 0 50", "select Brush", "exec SetAsActiveTool")]
-        public void ModPos_WithAnotherActiveToolOrWorkObject_ChangesNothing(params string[] activate)
+        [InlineData("wobj W1 100 0 0", "select W1", "exec SetAsActiveWorkObject", "another work object")]
+        [InlineData("tool Brush 0 0 50", "select Brush", "exec SetAsActiveTool", "another tool")]
+        public void ModPos_WithAnotherActiveToolOrWorkObject_ChangesNothing(string data, string select, string activate, string other)
         {
-            HostSession host = ThreeMoves(activate).Run("jog 10 300 500 0 80 0", "select P1/1", "exec ModifyModPos");
-            Assert.Single(host.Log.Skip(1));
+            HostSession host = ThreeMoves(data, select, activate).Run("jog 10 300 500 0 80 0", "select P1/1", "exec ModifyModPos");
+            Assert.Equal($"The move instruction uses {other} than the active {other.Substring(8)}.", host.Log.Skip(1).Single());
             Assert.Equal(ConfigurationStatus.None, Rob(host, "T10").ConfigurationStatus);
             Assert.True(Near(new Vector3(0.6, 0, 0.4), At(host, "T10")));
         }

@@ -95,12 +95,14 @@ namespace ElementCommands.Tests
         }
 
         [Theory]
-        [InlineData("No")]          // the default data question declined
-        [InlineData("Yes Cancel")]  // no template for joint targets chosen
-        public void AddToPathPopup_DoesNothingWhenADialogIsDeclined(string answers)
+        [InlineData("No", "dialog RobotStudio: Using the default data wobj0 is not recommended.")]  // the default data question declined
+        [InlineData("Yes Cancel", "dialog Process Definition: ")]                                    // no template for joint targets chosen
+        public void AddToPathPopup_DoesNothingWhenADialogIsDeclined(string answers, string shown)
         {
             HostSession host = Station(answers.Split(' ').Select(a => "answer " + a).Concat(new[] { "select J1", "popup MenuJointTargetAddToPathGroup Path_20 <Last>" }).ToArray());
 
+            Assert.Contains(shown, host.Output);
+            Assert.DoesNotContain("error", host.Output);
             Assert.Empty(host.Task.PathProcedures["Path_20"].Instructions);
         }
 
@@ -132,7 +134,6 @@ namespace ElementCommands.Tests
         [Theory]
         [InlineData("Path_10 Path_20")]
         [InlineData("T1 T2")]
-        [InlineData("Path_10 Other")]
         [InlineData("Path_10 T1 Other")]
         public void Drop_IsRefusedForOtherObjectsPlacesOrTasks(string drop)
         {

@@ -13,19 +13,26 @@ namespace ValleTia.ElementCommands
         public static void Register()
         {
             CommandBarButton cmd = CommandBarButton.FromID("CreatePath");
-            cmd.UpdateCommandUI += (sender, e) => e.Enabled = Station.ActiveStation?.ActiveTask != null;
-            cmd.ExecuteCommand += (sender, e) =>
+            cmd.UpdateCommandUI += cmd_UpdateCommandUI;
+            cmd.ExecuteCommand += cmd_ExecuteCommand;
+        }
+
+        static void cmd_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
+        {
+            e.Enabled = Station.ActiveStation?.ActiveTask != null;
+        }
+
+        static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
+        {
+            Project.UndoContext.BeginUndoStep(ElementCommands.UNDO_NEW_PATH);
+            try
             {
-                Project.UndoContext.BeginUndoStep(ElementCommands.UNDO_NEW_PATH);
-                try
-                {
-                    ElementCommandServices.CreatePath(Station.ActiveStation.ActiveTask);
-                }
-                finally
-                {
-                    Project.UndoContext.EndUndoStep();
-                }
-            };
+                ElementCommandServices.CreatePath(Station.ActiveStation.ActiveTask);
+            }
+            finally
+            {
+                Project.UndoContext.EndUndoStep();
+            }
         }
     }
 
@@ -37,26 +44,33 @@ namespace ValleTia.ElementCommands
         public static void Register()
         {
             CommandBarButton cmd = CommandBarButton.FromID("CreateNewPathWithTargets");
-            cmd.UpdateCommandUI += (sender, e) => e.Enabled = new TargetsChecker(Selection.SelectedObjects).TargetsValid;
-            cmd.ExecuteCommand += (sender, e) =>
-            {
-                TargetsChecker checker = new TargetsChecker(Selection.SelectedObjects);
-                if (!checker.TargetsValid)
-                    return;
+            cmd.UpdateCommandUI += cmd_UpdateCommandUI;
+            cmd.ExecuteCommand += cmd_ExecuteCommand;
+        }
 
-                object[] targets = Selection.SelectedObjects.ToArray();
-                Project.UndoContext.BeginUndoStep(ElementCommands.UNDO_NEW_PATH_WITH_TARGETS);
-                try
-                {
-                    RsPathProcedure path = ElementCommandServices.CreatePath(checker.Task);
-                    if (path != null)
-                        DragDropCreateMoveInstruction.DoCreateMoveInstruction(targets, path);
-                }
-                finally
-                {
-                    Project.UndoContext.EndUndoStep();
-                }
-            };
+        static void cmd_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
+        {
+            e.Enabled = new TargetsChecker(Selection.SelectedObjects).TargetsValid;
+        }
+
+        static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
+        {
+            TargetsChecker checker = new TargetsChecker(Selection.SelectedObjects);
+            if (!checker.TargetsValid)
+                return;
+
+            object[] targets = Selection.SelectedObjects.ToArray();
+            Project.UndoContext.BeginUndoStep(ElementCommands.UNDO_NEW_PATH_WITH_TARGETS);
+            try
+            {
+                RsPathProcedure path = ElementCommandServices.CreatePath(checker.Task);
+                if (path != null)
+                    DragDropCreateMoveInstruction.DoCreateMoveInstruction(targets, path);
+            }
+            finally
+            {
+                Project.UndoContext.EndUndoStep();
+            }
         }
     }
 
@@ -69,8 +83,15 @@ namespace ValleTia.ElementCommands
         public static void Register()
         {
             CommandBarButton cmd = CommandBarButton.FromID("ConvertToMoveC");
-            cmd.UpdateCommandUI += (sender, e) => e.Enabled = GetMoves(out _, out _, out _) != null;
+            cmd.UpdateCommandUI += cmd_UpdateCommandUI;
             cmd.ExecuteCommand += cmd_ExecuteCommand;
+        }
+
+        static void cmd_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
+        {
+            RsPathProcedure path;
+            ElementCommandServices.GeometricData first, second;
+            e.Enabled = GetMoves(out path, out first, out second) != null;
         }
 
         static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)

@@ -2,7 +2,9 @@ using ABB.Robotics.RobotStudio.Environment;
 
 namespace ValleTia.GUISupport
 {
-    /// <summary>Base of a command handler: Register(id) hooks the host's button to OnExecute / OnUpdateUi.</summary>
+    /// <summary>
+    /// Base of a command handler: Register(id) hooks the host's button to OnExecute / OnUpdateUi.
+    /// </summary>
     public abstract class CommandHandlerBaseSync
     {
         public void Register(string id)

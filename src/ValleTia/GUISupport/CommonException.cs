@@ -2,7 +2,9 @@ using System;
 
 namespace ValleTia.GUISupport
 {
-    /// <summary>An error of a command, named by its message, with the value it concerns.</summary>
+    /// <summary>
+    /// An error of a command, named by its message, with the value it concerns.
+    /// </summary>
     public class CommonException : Exception
     {
         public CommonException(string message) : base(message)

@@ -6,7 +6,9 @@ namespace ValleTia.GUISupport
 {
     public static class ListSlice
     {
-        /// <summary>A live view of <paramref name="count"/> items of a list from <paramref name="start"/>.</summary>
+        /// <summary>
+        /// A live view of <paramref name="count"/> items of a list from <paramref name="start"/>.
+        /// </summary>
         public static IList<T> Create<T>(IList<T> list, int start, int count)
         {
             return new ListSlice<T>(list, start, count);
@@ -32,12 +34,15 @@ namespace ValleTia.GUISupport
         }
 
         public int Count { get; private set; }
-        public bool IsReadOnly => list.IsReadOnly;
+        public bool IsReadOnly
+        {
+            get { return list.IsReadOnly; }
+        }
 
         public T this[int index]
         {
-            get => list[Check(index, Count - 1)];
-            set => list[Check(index, Count - 1)] = value;
+            get { return list[Check(index, Count - 1)]; }
+            set { list[Check(index, Count - 1)] = value; }
         }
 
         public int IndexOf(T item)
@@ -54,7 +59,10 @@ namespace ValleTia.GUISupport
             Count++;
         }
 
-        public void Add(T item) => Insert(Count, item);
+        public void Add(T item)
+        {
+            Insert(Count, item);
+        }
 
         public void RemoveAt(int index)
         {
@@ -77,7 +85,10 @@ namespace ValleTia.GUISupport
                 RemoveAt(Count - 1);
         }
 
-        public bool Contains(T item) => IndexOf(item) >= 0;
+        public bool Contains(T item)
+        {
+            return IndexOf(item) >= 0;
+        }
 
         public void CopyTo(T[] array, int arrayIndex)
         {
@@ -91,7 +102,10 @@ namespace ValleTia.GUISupport
                 yield return list[start + i];
         }
 
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
+        }
 
         private int Check(int index, int max)
         {

@@ -73,7 +73,9 @@ namespace ValleTia.GUISupport
             Controls.Add(layout);
         }
 
-        /// <summary>The button pressed; closing the box answers Cancel, else No, else OK.</summary>
+        /// <summary>
+        /// The button pressed; closing the box answers Cancel, else No, else OK.
+        /// </summary>
         public MessageBoxExButtons Answer { get; private set; }
 
         public static MessageBoxExButtons Show(IWin32Window owner, string text, string caption, MessageBoxExButtons buttons, Icon icon)

@@ -2,13 +2,20 @@ using System.Windows.Forms;
 
 namespace ValleTia.GUISupport
 {
-    /// <summary>The application's name, as message boxes show it.</summary>
+    /// <summary>
+    /// The application's name, as message boxes show it.
+    /// </summary>
     public static class AppConfiguration
     {
-        public static string ApplicationName => "RobotStudio";
+        public static string ApplicationName
+        {
+            get { return "RobotStudio"; }
+        }
     }
 
-    /// <summary>Plain message boxes of the shell.</summary>
+    /// <summary>
+    /// Plain message boxes of the shell.
+    /// </summary>
     public static class ShellTaskDialog
     {
         public static void ShowErrorMessage(string text)

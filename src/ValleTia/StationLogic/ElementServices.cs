@@ -6,7 +6,9 @@ using ValleTia.ElementCommands;
 
 namespace ValleTia.StationLogic
 {
-    /// <summary>Services on the elements of tasks, built on ElementCommandServices.</summary>
+    /// <summary>
+    /// Services on the elements of tasks, built on ElementCommandServices.
+    /// </summary>
     public static class ElementServices
     {
         /// <summary>
@@ -22,7 +24,9 @@ namespace ValleTia.StationLogic
             return found.Where(o => o != null).ToList();
         }
 
-        /// <summary>The motion type of the move instruction.</summary>
+        /// <summary>
+        /// The motion type of the move instruction.
+        /// </summary>
         public static MotionType GetCurrentMotionType(RsTask task, RsMoveInstruction moveInstruction)
         {
             return moveInstruction.MotionType;
@@ -88,7 +92,9 @@ namespace ValleTia.StationLogic
             }
         }
 
-        /// <summary>The task has data of this name and type already (such as predefined speed and zone data).</summary>
+        /// <summary>
+        /// The task has data of this name and type already (such as predefined speed and zone data).
+        /// </summary>
         private static bool IsInTask(RsTask task, RsDataDeclaration data)
         {
             return task.FindDataDeclarationFromModuleScope(data.Name, data.ModuleName)?.DataType == data.DataType;

@@ -6,11 +6,17 @@ namespace ValleTia.StationLogic
     /// </summary>
     public enum InterTaskTranslation
     {
-        /// <summary>Keep the global position.</summary>
+        /// <summary>
+        /// Keep the global position.
+        /// </summary>
         Keep,
-        /// <summary>Re-base from the source task's mechanism to the target task's mechanism.</summary>
+        /// <summary>
+        /// Re-base from the source task's mechanism to the target task's mechanism.
+        /// </summary>
         Drop,
-        /// <summary>No change: the position relative to the reference frame is kept.</summary>
+        /// <summary>
+        /// No change: the position relative to the reference frame is kept.
+        /// </summary>
         Neutral,
 
         keep = Keep,

@@ -4,20 +4,16 @@ using System.Collections.Generic;
 
 namespace ABB.Robotics.RobotStudio.Diagnostics
 {
-    /// <summary>The host's log of unexpected exceptions: kept in <see cref="Exceptions"/> and written to standard error.</summary>
+    /// <summary>The host's log of unexpected exceptions: written to standard error.</summary>
     public static class ApplicationLogger
     {
         private static readonly HashSet<string> loggedOnce = new HashSet<string>();
-
-        /// <summary>Host's side: every exception logged, oldest first.</summary>
-        public static List<Exception> Exceptions { get; } = new List<Exception>();
 
         public static void LogException(Exception exception) => LogException(exception, false);
 
         /// <param name="notifyUser">True to also show it to the user, as an error in the output window.</param>
         public static void LogException(Exception exception, bool notifyUser)
         {
-            Exceptions.Add(exception);
             Console.Error.WriteLine(exception);
             if (notifyUser)
                 Logger.AddMessage(new LogMessage(exception.Message, LogMessageSeverity.Error));

@@ -28,13 +28,6 @@ namespace ABB.Robotics.RobotStudio.Environment
     /// <summary>Raised when a button group opens: the handlers add its entries.</summary>
     public class DisplayCommandGroupEventArgs : EventArgs
     {
-        internal DisplayCommandGroupEventArgs(string id)
-        {
-            Id = id;
-        }
-
-        public string Id { get; }
-
         internal List<CommandGroupItem> Items { get; } = new List<CommandGroupItem>();
 
         public void AddItem(string caption, object tag) => AddItem(caption, tag, false);
@@ -48,13 +41,11 @@ namespace ABB.Robotics.RobotStudio.Environment
     /// <summary>Raised when an entry of a button group is chosen; <see cref="Tag"/> is the entry's tag.</summary>
     public class CommandGroupExecuteCommandEventArgs : EventArgs
     {
-        internal CommandGroupExecuteCommandEventArgs(string id, object tag)
+        internal CommandGroupExecuteCommandEventArgs(object tag)
         {
-            Id = id;
             Tag = tag;
         }
 
-        public string Id { get; }
         public object Tag { get; }
     }
 
@@ -72,7 +63,7 @@ namespace ABB.Robotics.RobotStudio.Environment
         /// <summary>Host's side: opens the group: raises <see cref="DisplayCommandGroup"/> and gives the entries added.</summary>
         public IList<CommandGroupItem> Display()
         {
-            var args = new DisplayCommandGroupEventArgs(Id);
+            var args = new DisplayCommandGroupEventArgs();
             DisplayCommandGroup?.Invoke(this, args);
             return args.Items.AsReadOnly();
         }
@@ -86,7 +77,7 @@ namespace ABB.Robotics.RobotStudio.Environment
             object step = Project.UndoContext.BeginCommandStep(Caption);
             try
             {
-                ExecuteCommand?.Invoke(this, new CommandGroupExecuteCommandEventArgs(Id, tag));
+                ExecuteCommand?.Invoke(this, new CommandGroupExecuteCommandEventArgs(tag));
             }
             finally
             {

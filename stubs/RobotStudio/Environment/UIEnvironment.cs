@@ -36,22 +36,14 @@ namespace ABB.Robotics.RobotStudio.Environment
         /// <summary>Host's side: the host is idle: raises <see cref="Idle"/>.</summary>
         public static void RaiseIdle() => Idle?.Invoke(null, EventArgs.Empty);
 
-        /// <summary>The text of the notification shown above the graphics (null when none is shown).</summary>
-        public static string NotificationText { get; private set; }
-
-        /// <summary>The menu of the notification shown (null when none is shown).</summary>
-        public static CommandBarPopup NotificationMenu { get; private set; }
-
+        /// <summary>Shows a notification above the graphics: the stand-in has no graphics to show it on.</summary>
         public static void ShowNotificationArea(Image image, string text, CommandBarPopup menu, string commandId, DocumentWindow window)
         {
-            NotificationText = text;
-            NotificationMenu = menu;
         }
 
+        /// <summary>Hides the notification above the graphics.</summary>
         public static void HideNotificationArea()
         {
-            NotificationText = null;
-            NotificationMenu = null;
         }
     }
 
@@ -94,8 +86,6 @@ namespace ABB.Robotics.RobotStudio.Environment
     /// <summary>A pane of the status bar holding a control.</summary>
     public class StatusBarPane
     {
-        private readonly Dictionary<string, bool> tabVisibility = new Dictionary<string, bool>();
-
         public StatusBarPane(Control control)
         {
             Control = control;
@@ -111,10 +101,10 @@ namespace ABB.Robotics.RobotStudio.Environment
 
         public Point ControlOffset { get; set; }
 
-        public void SetTabVisibility(string tab, bool visible) => tabVisibility[tab] = visible;
-
-        /// <summary>Whether the pane shows while this ribbon tab is open.</summary>
-        public bool GetTabVisibility(string tab) => tabVisibility.TryGetValue(tab, out bool visible) ? visible : DefaultTabVisibility;
+        /// <summary>Whether the pane shows while this ribbon tab is open: the stand-in has no ribbon tabs.</summary>
+        public void SetTabVisibility(string tab, bool visible)
+        {
+        }
     }
 
     /// <summary>The host's images.</summary>

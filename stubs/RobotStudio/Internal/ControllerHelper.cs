@@ -51,7 +51,7 @@ namespace RobotStudio.API.Internal
         {
             if (mechanism == null)
                 throw new ArgumentNullException(nameof(mechanism));
-            mechanism.OnChanged("JointValues");
+            mechanism.OnChanged();
             return System.Threading.Tasks.Task.CompletedTask;
         }
     }

@@ -130,7 +130,5 @@ namespace ABB.Robotics.Math
             v[12] = v[13] = v[14] = 0; v[15] = 1;
             m = v;
         }
-
-        public override string ToString() => Translation.ToString();
     }
 }

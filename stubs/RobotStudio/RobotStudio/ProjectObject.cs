@@ -10,16 +10,13 @@ namespace ABB.Robotics.RobotStudio
 
     public class ProjectObjectChangedEventArgs : EventArgs
     {
-        public ProjectObjectChangedEventArgs(ProjectObject changedObject, string propertyName,
-            ProjectObjectChangeType changeType = ProjectObjectChangeType.Attribute)
+        public ProjectObjectChangedEventArgs(ProjectObject changedObject, ProjectObjectChangeType changeType = ProjectObjectChangeType.Attribute)
         {
             ChangedObject = changedObject;
-            PropertyName = propertyName;
             ChangeType = changeType;
         }
 
         public ProjectObject ChangedObject { get; }
-        public string PropertyName { get; }
         public ProjectObjectChangeType ChangeType { get; }
     }
 
@@ -36,7 +33,7 @@ namespace ABB.Robotics.RobotStudio
         public virtual string Name
         {
             get => name;
-            set { Changing(); name = value; OnChanged(nameof(Name)); }
+            set { Changing(); name = value; OnChanged(); }
         }
 
         public virtual string DisplayName => Name;
@@ -77,10 +74,9 @@ namespace ABB.Robotics.RobotStudio
         protected internal void Changing() => Project.UndoContext.Changing(this);
 
         /// <summary>Raises <see cref="ProjectObjectChanged"/> for this object.</summary>
-        protected internal void OnChanged(string propertyName,
-            ProjectObjectChangeType changeType = ProjectObjectChangeType.Attribute)
+        protected internal void OnChanged(ProjectObjectChangeType changeType = ProjectObjectChangeType.Attribute)
         {
-            ProjectObjectChanged?.Invoke(this, new ProjectObjectChangedEventArgs(this, propertyName, changeType));
+            ProjectObjectChanged?.Invoke(this, new ProjectObjectChangedEventArgs(this, changeType));
         }
 
         public override string ToString() => DisplayName ?? GetType().Name;
@@ -161,7 +157,7 @@ namespace ABB.Robotics.RobotStudio
             item.Changing();
             if (item.Parent == Owner)
                 item.Parent = null;
-            item.OnChanged(nameof(ProjectObject.Parent), ProjectObjectChangeType.Deleted);
+            item.OnChanged(ProjectObjectChangeType.Deleted);
         }
 
         /// <summary>Called before the items change: an open undo step keeps what they were.</summary>
@@ -171,7 +167,7 @@ namespace ABB.Robotics.RobotStudio
             Project.UndoContext.Changing(() => { items.Clear(); items.AddRange(before); });
         }
 
-        private void Changed() => Owner?.OnChanged(typeof(T).Name, ProjectObjectChangeType.ChildModified);
+        private void Changed() => Owner?.OnChanged(ProjectObjectChangeType.ChildModified);
 
         // Non-generic IList, for callers that treat the collection as an IList.
         object IList.this[int index] { get => items[index]; set => this[index] = (T)value; }

@@ -19,13 +19,5 @@ namespace ABB.Robotics.RobotStudio
     /// <summary>A change of one property of an object (such as a station's active task).</summary>
     public class ProjectObjectPropertyChangedEventArgs : EventArgs
     {
-        public ProjectObjectPropertyChangedEventArgs(ProjectObject changedObject, string propertyName)
-        {
-            ChangedObject = changedObject;
-            PropertyName = propertyName;
-        }
-
-        public ProjectObject ChangedObject { get; }
-        public string PropertyName { get; }
     }
 }

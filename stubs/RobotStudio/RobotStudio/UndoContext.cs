@@ -90,7 +90,7 @@ namespace ABB.Robotics
             {
                 for (int i = 0; i < fields.Count; i++)
                     fields[i].SetValue(changing, values[i]);
-                (changing as ProjectObject)?.OnChanged("Undo");
+                (changing as ProjectObject)?.OnChanged();
             });
         }
 

@@ -29,7 +29,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public Matrix4 Matrix
         {
             get => matrix;
-            set { Project.UndoContext.Changing(this); matrix = value; Owner?.OnChanged("Transform"); }
+            set { Project.UndoContext.Changing(this); matrix = value; Owner?.OnChanged(); }
         }
 
         public Matrix4 GlobalMatrix

@@ -4,7 +4,9 @@ using ABB.Robotics.RobotStudio.Stations;
 
 namespace ValleTia.ElementCommands
 {
-    /// <summary>The geometric data and the zone that a move instruction uses.</summary>
+    /// <summary>
+    /// The geometric data and the zone that a move instruction uses.
+    /// </summary>
     public static class PathInformationHelper
     {
         /// <summary>
@@ -34,7 +36,9 @@ namespace ValleTia.ElementCommands
             }
         }
 
-        /// <summary>Sets the argument of the move instruction whose parameter is zonedata.</summary>
+        /// <summary>
+        /// Sets the argument of the move instruction whose parameter is zonedata.
+        /// </summary>
         public static void SetZoneArgument(RsTask task, RsMoveInstruction moveInstruction, string zoneName)
         {
             RsInstructionArgument zoneArgument = FindZoneArgument(task, moveInstruction);

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using ABB.Robotics.RobotStudio;
@@ -37,7 +36,9 @@ namespace ValleTia.ElementCommands
 			buttonOK.Click += (sender, e) => configurationsControl.Apply();
 		}
 
-		/// <summary>Lists the configurations of a target, or of a move instruction's target.</summary>
+		/// <summary>
+		/// Lists the configurations of a target, or of a move instruction's target.
+		/// </summary>
 		public Task<bool> SetTarget(ProjectObject value)
 		{
 			return configurationsControl.SetTarget(value);

@@ -2,13 +2,12 @@
 
 namespace ABB.Robotics.RobotStudio.Stations.Forms
 {
-    /// <summary>The host's graphics views. The stand-in draws nothing; it counts the redraws asked.</summary>
+    /// <summary>The host's graphics views. The stand-in has none, and draws nothing.</summary>
     public static class GraphicControl
     {
-        /// <summary>How many times the views were asked to redraw.</summary>
-        public static int UpdateCount { get; private set; }
-
-        /// <summary>Redraws every graphics view.</summary>
-        public static void UpdateAll() => UpdateCount++;
+        /// <summary>Redraws every graphics view: there is none to redraw.</summary>
+        public static void UpdateAll()
+        {
+        }
     }
 }

@@ -28,28 +28,28 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string ModuleName
         {
             get => moduleName;
-            set { Changing(); moduleName = value; OnChanged(nameof(ModuleName)); }
+            set { Changing(); moduleName = value; OnChanged(); }
         }
 
         /// <summary>Declared LOCAL: seen only by the routines of its own module.</summary>
         public bool Local
         {
             get => local;
-            set { Changing(); local = value; OnChanged(nameof(Local)); }
+            set { Changing(); local = value; OnChanged(); }
         }
 
         /// <summary>Written inline in the instructions that use it instead of declared by name.</summary>
         public bool IsInline
         {
             get => isInline;
-            set { Changing(); isInline = value; OnChanged(nameof(IsInline)); }
+            set { Changing(); isInline = value; OnChanged(); }
         }
 
         /// <summary>Written to the controller's program when the station is synchronized.</summary>
         public bool Synchronize
         {
             get => synchronize;
-            set { Changing(); synchronize = value; OnChanged(nameof(Synchronize)); }
+            set { Changing(); synchronize = value; OnChanged(); }
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string Value
         {
             get => value;
-            set { Changing(); this.value = value; OnChanged(nameof(Value)); }
+            set { Changing(); this.value = value; OnChanged(); }
         }
     }
 }

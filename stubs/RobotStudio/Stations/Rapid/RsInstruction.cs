@@ -63,7 +63,7 @@ namespace ABB.Robotics.RobotStudio.Stations
                 this.value = value;
                 if (!string.IsNullOrEmpty(value))
                     enabled = true;
-                OnChanged(nameof(Value));
+                OnChanged();
             }
         }
 
@@ -71,7 +71,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public bool Enabled
         {
             get => enabled;
-            set { Changing(); enabled = value; OnChanged(nameof(Enabled)); }
+            set { Changing(); enabled = value; OnChanged(); }
         }
 
         public override string DisplayName => string.IsNullOrEmpty(value) ? Name : Name + ":=" + value;

@@ -67,28 +67,28 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string DataType
         {
             get => dataType;
-            set { Changing(); dataType = value; OnChanged(nameof(DataType)); }
+            set { Changing(); dataType = value; OnChanged(); }
         }
 
         /// <summary>An optional argument (written \Name).</summary>
         public bool Optional
         {
             get => optional;
-            set { Changing(); optional = value; OnChanged(nameof(Optional)); }
+            set { Changing(); optional = value; OnChanged(); }
         }
 
         /// <summary>Cartesian for a robtarget point (ToPoint, CirPoint), Joint for a jointtarget, else None.</summary>
         public RsPointType PointType
         {
             get => pointType;
-            set { Changing(); pointType = value; OnChanged(nameof(PointType)); }
+            set { Changing(); pointType = value; OnChanged(); }
         }
 
         /// <summary>The data it refers to is synchronized with the controller with the instruction (and copied with it).</summary>
         public bool SyncReferencedData
         {
             get => syncReferencedData;
-            set { Changing(); syncReferencedData = value; OnChanged(nameof(SyncReferencedData)); }
+            set { Changing(); syncReferencedData = value; OnChanged(); }
         }
     }
 }

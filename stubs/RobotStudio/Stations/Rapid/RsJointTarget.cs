@@ -51,7 +51,7 @@ namespace ABB.Robotics.RobotStudio.Stations
                 axes = ConvertAxes(axes, types, true);
             Changing();
             RobotAxisValues.SetAxisValues(ref robotAxes, axes);
-            OnChanged("RobotAxes");
+            OnChanged();
         }
 
         /// <summary>The external axis values, in SI units when <paramref name="convertToSI"/>, else RAPID units.</summary>
@@ -63,7 +63,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         {
             Changing();
             externalAxes = convertFromSI ? ConvertExternalAxes(values, true) : values;
-            OnChanged("ExternalAxes");
+            OnChanged();
         }
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public string ModuleName
         {
             get => moduleName;
-            set { Changing(); moduleName = value; OnChanged(nameof(ModuleName)); }
+            set { Changing(); moduleName = value; OnChanged(); }
         }
 
         public RsInstructionCollection Instructions { get; private set; }

@@ -23,7 +23,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public RsProcessTemplate ActiveProcessTemplate
         {
             get => activeProcessTemplate != null && activeProcessTemplate.Parent == this ? activeProcessTemplate : null;
-            set { Changing(); activeProcessTemplate = value; OnChanged(nameof(ActiveProcessTemplate)); }
+            set { Changing(); activeProcessTemplate = value; OnChanged(); }
         }
 
         /// <summary>Named values of the process, such as "Private" (not offered to the user).</summary>
@@ -62,7 +62,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public MotionType ActiveMotionType
         {
             get => activeMotionType ?? InstructionTemplates.FirstOrDefault()?.MotionType ?? MotionType.Joint;
-            set { Changing(); activeMotionType = value; OnChanged(nameof(ActiveMotionType)); }
+            set { Changing(); activeMotionType = value; OnChanged(); }
         }
 
         /// <summary>The instruction template of the motion type, or null.</summary>
@@ -143,7 +143,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public object this[string key]
         {
             get => values.TryGetValue(key, out object value) ? value : null;
-            set { values[key] = value; owner.OnChanged("Attributes"); }
+            set { values[key] = value; owner.OnChanged(); }
         }
 
         public bool ContainsAttributeKey(string key) => values.ContainsKey(key);

@@ -28,13 +28,13 @@ namespace ABB.Robotics.RobotStudio.Stations
         public ConfigurationData ConfigurationData
         {
             get => configurationData;
-            set { Changing(); configurationData = value; OnChanged(nameof(ConfigurationData)); }
+            set { Changing(); configurationData = value; OnChanged(); }
         }
 
         public ConfigurationStatus ConfigurationStatus
         {
             get => configurationStatus;
-            set { Changing(); configurationStatus = value; OnChanged(nameof(ConfigurationStatus)); }
+            set { Changing(); configurationStatus = value; OnChanged(); }
         }
 
         /// <summary>The external axis values, in SI units (radians, metres) when <paramref name="convertToSI"/>, else RAPID units.</summary>
@@ -46,7 +46,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         {
             Changing();
             externalAxes = convertFromSI ? ConvertExternalAxes(values, true) : values;
-            OnChanged("ExternalAxes");
+            OnChanged();
         }
 
         /// <summary>A copy with a frame of its own; it stays relative to the same target until given to another.</summary>

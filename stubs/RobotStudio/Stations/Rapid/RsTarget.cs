@@ -34,7 +34,7 @@ namespace ABB.Robotics.RobotStudio.Stations
                 robTarget = value;
                 if (value != null)
                     value.FrameTarget = this;
-                OnChanged(nameof(RobTarget));
+                OnChanged();
             }
         }
 
@@ -42,7 +42,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public RsWorkObject WorkObject
         {
             get => workObject;
-            set { Changing(); workObject = value; OnChanged(nameof(WorkObject)); }
+            set { Changing(); workObject = value; OnChanged(); }
         }
 
         /// <summary>

@@ -46,14 +46,14 @@ namespace ABB.Robotics.RobotStudio.Stations
         public Mechanism Mechanism
         {
             get => mechanism;
-            set { Changing(); mechanism = value; OnChanged(nameof(Mechanism)); }
+            set { Changing(); mechanism = value; OnChanged(); }
         }
 
         /// <summary>The task frame in the world: what fixed tools and work objects are relative to.</summary>
         public Matrix4 Frame
         {
             get => frame;
-            set { Changing(); frame = value; OnChanged(nameof(Frame)); }
+            set { Changing(); frame = value; OnChanged(); }
         }
 
         public ProjectObjectCollection<RsDataDeclaration> DataDeclarations { get; }
@@ -71,28 +71,28 @@ namespace ABB.Robotics.RobotStudio.Stations
         public RsPathProcedure ActivePathProcedure
         {
             get => Own(activePathProcedure);
-            set { Changing(); activePathProcedure = value; OnChanged(nameof(ActivePathProcedure)); }
+            set { Changing(); activePathProcedure = value; OnChanged(); }
         }
 
         /// <summary>The tool of new instructions; null when it is not one of the task's.</summary>
         public RsToolData ActiveTool
         {
             get => Own(activeTool);
-            set { Changing(); activeTool = value; OnChanged(nameof(ActiveTool)); }
+            set { Changing(); activeTool = value; OnChanged(); }
         }
 
         /// <summary>The work object of new targets and instructions; null when it is not one of the task's.</summary>
         public RsWorkObject ActiveWorkObject
         {
             get => Own(activeWorkObject);
-            set { Changing(); activeWorkObject = value; OnChanged(nameof(ActiveWorkObject)); }
+            set { Changing(); activeWorkObject = value; OnChanged(); }
         }
 
         /// <summary>The process new move instructions are made with; null when it is not one of the task's.</summary>
         public RsProcessDefinition ActiveProcessDefinition
         {
             get => Own(activeProcessDefinition);
-            set { Changing(); activeProcessDefinition = value; OnChanged(nameof(ActiveProcessDefinition)); }
+            set { Changing(); activeProcessDefinition = value; OnChanged(); }
         }
 
         /// <summary>

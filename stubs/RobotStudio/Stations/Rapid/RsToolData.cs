@@ -23,7 +23,7 @@ namespace ABB.Robotics.RobotStudio.Stations
         public bool RobotHold
         {
             get => robotHold;
-            set { Changing(); robotHold = value; OnChanged(nameof(RobotHold)); }
+            set { Changing(); robotHold = value; OnChanged(); }
         }
 
         public override ProjectObject Copy()

@@ -25,14 +25,14 @@ namespace ABB.Robotics.RobotStudio.Stations
         public bool RobotHold
         {
             get => robotHold;
-            set { Changing(); robotHold = value; OnChanged(nameof(RobotHold)); }
+            set { Changing(); robotHold = value; OnChanged(); }
         }
 
         /// <summary>The mechanical unit that moves the user frame (a coordinated work object); empty when none does.</summary>
         public string UserFrameMechanicalUnit
         {
             get => userFrameMechanicalUnit;
-            set { Changing(); userFrameMechanicalUnit = value ?? string.Empty; OnChanged(nameof(UserFrameMechanicalUnit)); }
+            set { Changing(); userFrameMechanicalUnit = value ?? string.Empty; OnChanged(); }
         }
 
         /// <summary>The object that moves the user frame: the task's robot when it holds the work object, else null.</summary>

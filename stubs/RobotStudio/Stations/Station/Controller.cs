@@ -51,14 +51,14 @@ namespace ABB.Robotics.RobotStudio.Stations
         public SystemState SystemState
         {
             get => systemState;
-            set { Changing(); systemState = value; OnChanged(nameof(SystemState)); }
+            set { Changing(); systemState = value; OnChanged(); }
         }
 
         /// <summary>The folder of the controller's system; its last part is the system's name.</summary>
         public string SystemPath
         {
             get => systemPath;
-            set { Changing(); systemPath = value; OnChanged(nameof(SystemPath)); }
+            set { Changing(); systemPath = value; OnChanged(); }
         }
 
         public RsMechanicalUnit[] FindMechanicalUnitsByMechanism(Mechanism mechanism)
@@ -97,7 +97,7 @@ namespace ABB.Robotics.RobotStudio.Stations
                 if (value != activationMode && !ActivationAllowed)
                     throw new System.InvalidOperationException($"The mechanical unit {Name} cannot be activated or deactivated.");
                 activationMode = value;
-                OnChanged(nameof(ActivationMode));
+                OnChanged();
             }
         }
     }

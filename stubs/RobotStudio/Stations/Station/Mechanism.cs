@@ -109,7 +109,7 @@ namespace ABB.Robotics.RobotStudio.Stations
             jointValues = (double[])values.Clone();
             foreach (GraphicComponent component in GraphicComponents)
                 component.Transform.Matrix = carry * component.Transform.Matrix; // the components ride on the flange
-            OnChanged("JointValues");
+            OnChanged();
             return true;
         }
 

@@ -49,7 +49,7 @@ namespace ABB.Robotics.RobotStudio.Stations
                 if (value != null && !Tasks.Contains(value))
                     Tasks.Add(value);
                 defaultTask = value;
-                OnChanged(nameof(DefaultTask));
+                OnChanged();
             }
         }
 
@@ -64,8 +64,8 @@ namespace ABB.Robotics.RobotStudio.Stations
                 if (value == activeTask)
                     return;
                 activeTask = value;
-                ActiveTaskChanged?.Invoke(this, new ProjectObjectPropertyChangedEventArgs(this, nameof(ActiveTask)));
-                OnChanged(nameof(ActiveTask));
+                ActiveTaskChanged?.Invoke(this, new ProjectObjectPropertyChangedEventArgs());
+                OnChanged();
             }
         }
 

@@ -16,8 +16,6 @@ namespace ABB.Robotics.RobotStudio.Stations
 
         internal TemporaryGraphicCollection() { }
 
-        public int Count => items.Count;
-
         /// <summary>Draws a copy of the part at this pose (in the world, or relative to the object it is attached to later).</summary>
         public TemporaryGraphic DrawPart(Matrix4 matrix, Part part)
         {
