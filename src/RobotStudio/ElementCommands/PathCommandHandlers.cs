@@ -89,9 +89,7 @@ namespace ValleTia.ElementCommands
 
         static void cmd_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
         {
-            RsPathProcedure path;
-            ElementCommandServices.GeometricData first, second;
-            e.Enabled = GetMoves(out path, out first, out second) != null;
+            e.Enabled = GetMoves(out _, out _, out _) != null;
         }
 
         static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
