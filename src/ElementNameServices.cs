@@ -110,7 +110,7 @@ namespace ValleTia.ElementCommands
 				return false;
 			}
 
-			bool isDuplicate = CheckIfObjectNameExist(type, objectName);
+			bool isDuplicate = CheckIfObjectNameExist(type, task, objectName);
 			while(isDuplicate)
 			{
 				if(number >= biggestNumber)
@@ -122,7 +122,7 @@ namespace ValleTia.ElementCommands
 					number++;
 				}
 				objectName = nameWithoutNumber + number.ToString();
-				isDuplicate = CheckIfObjectNameExist(type, objectName);
+				isDuplicate = CheckIfObjectNameExist(type, task, objectName);
 			}
 			m_MyNamingHelper.AddNumberForBasename(nameWithoutNumber, number + m_StepRate);
 			return true;
@@ -183,7 +183,7 @@ namespace ValleTia.ElementCommands
 			return number;
 		}
 
-		private bool CheckIfObjectNameExist(Type type, string objectName)
+		private bool CheckIfObjectNameExist(Type type, RsTask task, string objectName)
 		{
 			bool isDuplicate = true;
 			if(m_UseNamingHelper == true && m_MyNamingHelper.IsValidForType(type) == true)
@@ -212,8 +212,7 @@ namespace ValleTia.ElementCommands
 					Station activeStation = Station.ActiveStation;
 					if(activeStation != null)
 					{
-						// get task, current selected task
-						RsTask task = activeStation.ActiveTask;
+						// the task the name is for
 						if(task != null)
 						{
 							// check Target

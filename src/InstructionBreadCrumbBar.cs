@@ -96,7 +96,7 @@ namespace ValleTia.ElementCommands
                 }
 
                 RsTask task = _station.ActiveTask;
-                RsProcessDefinition proddef = task.ActiveProcessDefinition;
+                RsProcessDefinition proddef = task?.ActiveProcessDefinition;
                 if (proddef == null)
                 {
                     return;

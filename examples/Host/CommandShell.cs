@@ -308,7 +308,8 @@ namespace Host
             if (dialog == null)
                 return;
             dialogTimer.Stop();
-            output.WriteLine($"dialog {dialog.Text}: " + string.Join(" ", Controls(dialog).OfType<Label>().Select(l => l.Text))
+            // labels and text boxes in the order they are docked on the screen (the reverse of the controls' order)
+            output.WriteLine($"dialog {dialog.Text}: " + string.Join(" ", Controls(dialog).Where(c => c is Label || c is TextBox).Reverse().Select(c => c.Text))
                 + dialog.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)?.GetValue(dialog)); // a MessageBox draws its text
             string[] answer = answers.Count > 0 ? answers.Dequeue() : new[] { "Cancel" };
             if (answer.Length > 1)

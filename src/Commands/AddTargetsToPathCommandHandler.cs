@@ -123,7 +123,7 @@ namespace ValleTia.ElementCommands
 					UndoContext.CancelUndoStep(CancelUndoStepType.Rollback);
 				}
 				UndoContext.EndUndoStep();
-				if (count > 0)
+				if (count > 0 && cancel == false)
 				{
 					ABB.Robotics.RobotStudio.Logger.AddMessage(new LogMessage(count.ToString() + " " + ElementCommands.MOVEINSTRUCTIONS_CREATED, LogMessageSeverity.Information));
 				}

@@ -90,6 +90,8 @@ namespace ValleTia.ElementCommands
             string strExtAxisMessage = String.Empty;
             string strConfigMessage = String.Empty;
             RsTask task = workObject.Parent as RsTask;
+            if (tool == null)
+                tool = task.FindDataDeclarationFromModuleScope("tool0", "") as RsToolData;
             string targetName = m_Services.UpdateTargetName(string.Empty);
             Matrix4 toolTransform = tool.Frame.GlobalMatrix;
             RsRobTarget robTarget = new RsRobTarget();

@@ -102,11 +102,26 @@ namespace ElementCommands.Tests
         public void ReversePath_PutsSetBrushAfterItsMoveWithThePreviousBrushNumber_AroundAJointTargetMove()
         {
             HostSession host = Session("drop Path_10 Target_10 Target_20", "answer OK 1", "answer Yes", "drop Path_10 JT_1",
-                "action Path_10 SetBrush BrushNumber=1", "answer OK 1", "drop Path_10 Target_30", "action Path_10 SetBrush BrushNumber=2",
+                "action Path_10 SetBrush BrushNumber=nBrush", "answer OK 1", "drop Path_10 Target_30", "action Path_10 SetBrush BrushNumber=2",
                 "drop Path_10 Target_40", "select Path_10", "exec ReversePath");
 
-            Assert.Equal(new[] { "MoveJ Target_40 z50 Pen Wobj_A", "SetBrush 1", "MoveJ Target_30 z50 Pen wobj0", "SetBrush 0",
+            Assert.Equal(new[] { "MoveJ Target_40 z50 Pen Wobj_A", "SetBrush nBrush", "MoveJ Target_30 z50 Pen wobj0", "SetBrush 0",
                 "MoveJ VirtualTarget_10 z50 Pen wobj0", "MoveJ Target_20 z50 Pen wobj0", "MoveJ Target_10 z50 Pen wobj0" }, Path(host, "Path_10"));
+        }
+
+        [Fact]
+        public void ReversePath_OfLinearOnlyMoves_TakesTheDefaultJointTemplateForTheJointTargetsPlace_PastASetBrush()
+        {
+            HostSession host = Session();
+            var linear = new RsProcessTemplate("Linear");
+            linear.InstructionTemplates.Add(new RsInstructionTemplate(host.Task.InstructionDescriptions["MoveL"], MotionType.Linear));
+            host.Task.ProcessDefinitions["Move"].ProcessTemplates.Add(linear);
+            foreach (string target in new[] { "Target_10", "Target_20" })
+                host.Task.PathProcedures["Path_10"].Instructions.Add(new RsMoveInstruction(host.Task, "Move", "Linear", MotionType.Linear, "wobj0", target, "Pen"));
+            host.Run("action Path_10 SetBrush BrushNumber=1", "answer OK 1", "answer Yes", "drop Path_10 JT_1", "select Path_10", "exec ReversePath");
+
+            Assert.Equal(new[] { "MoveL VirtualTarget_10", "SetBrush 0", "MoveJ Target_20", "MoveL Target_10" }, Path(host, "Path_10").Select(i => string.Join(" ", i.Split(' ').Take(2))));
+            Assert.Contains("Path reversed.", host.Log);
         }
 
         [Theory]

@@ -39,6 +39,9 @@ namespace ElementCommands.Tests
 
             Assert.Equal(1, host.Task.Mechanism.GetConfiguration().Cfx);
             Assert.True(Near(Tcp(host), At(host, "T10")));
+
+            host.Run("jointtarget JT1 0 500 400 0 90 0", "answer OK 1", "answer Yes", "drop P1/1 JT1", "select P1/3", "answer OK 1", "exec JumpToMoveInstruction");
+            Assert.Contains("dialog Configurations: Previous J1: 0.00 deg", host.Output);
         }
 
         [Theory]
@@ -156,9 +159,10 @@ namespace ElementCommands.Tests
         [Theory]
         [InlineData("select P1", "ResetConfigurations", ConfigurationStatus.Original)]
         [InlineData("select T10 P1/2", "ResetConfiguration", ConfigurationStatus.Defined)]
+        [InlineData("jointtarget JT1 0 500 400 0 90 0;answer OK 1;answer Yes;drop P1/1 JT1;select P1/2 T10 T20", "ResetConfiguration", ConfigurationStatus.Defined)]
         public void ResetConfigurations_ResetsTheTargetsOfTheSelection(string select, string id, ConfigurationStatus third)
         {
-            HostSession host = ThreeMoves("select P1", "answer OK 1", "exec ConfigurePath", select, "exec " + id);
+            HostSession host = ThreeMoves(new[] { "select P1", "answer OK 1", "exec ConfigurePath" }.Concat(select.Split(';')).Append("exec " + id).ToArray());
             Assert.Equal(new[] { ConfigurationStatus.Original, ConfigurationStatus.Original, third },
                 new[] { "T10", "T20", "T30" }.Select(t => Rob(host, t).ConfigurationStatus).ToArray());
         }

@@ -66,6 +66,7 @@ namespace ElementCommands.Tests
                 "exec CreateNewPathWithTargets");
 
             RsPathProcedure path = Task(host, "T_ROB2").PathProcedures.Single();
+            Assert.Equal("Path_10", path.Name);
             Assert.Equal(new[] { "MoveJ O2 tool0", "MoveJ Other tool0" }, Program(Task(host, "T_ROB2"), path.Name));
         }
 

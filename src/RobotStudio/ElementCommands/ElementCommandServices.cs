@@ -284,7 +284,7 @@ namespace ValleTia.ElementCommands
             }
         }
 
-        private static void AddTargetToTask(RsTask targetTask, RsWorkObject targetWorkobject, RsTarget rsTargetToAdd, InterTaskTranslation translation)
+        private static void AddTargetToTask(RsTask sourceTask, RsTask targetTask, RsWorkObject targetWorkobject, RsTarget rsTargetToAdd, InterTaskTranslation translation)
         {
             //Get the old transform in case the target should only be moved and not realigned (to keep global pos)
             Matrix4 oldGlobalTarget = rsTargetToAdd.Transform.GlobalMatrix;
@@ -293,8 +293,8 @@ namespace ValleTia.ElementCommands
             targetTask.DataDeclarations.Add(rsTargetToAdd.RobTarget);
             rsTargetToAdd.WorkObject = targetWorkobject;
             targetTask.Targets.Add(rsTargetToAdd);
-            TranslateMovedGeometricData(rsTargetToAdd.Parent as RsTask, targetTask, rsTargetToAdd.Transform, oldGlobalTarget, translation);
-            TranslateMovedGeometricData(rsTargetToAdd.Parent as RsTask, targetTask, rsTargetToAdd.ReferenceFrame, oldGlobalReferenceFrame, translation);
+            TranslateMovedGeometricData(sourceTask, targetTask, rsTargetToAdd.Transform, oldGlobalTarget, translation);
+            TranslateMovedGeometricData(sourceTask, targetTask, rsTargetToAdd.ReferenceFrame, oldGlobalReferenceFrame, translation);
         }
 
         private static RsTarget DeepCopyTarget(RsTarget targetToCopy)
@@ -1356,7 +1356,7 @@ namespace ValleTia.ElementCommands
                 {
                     targetToMove.RobTarget = (RsRobTarget)targetToMove.RobTarget.Copy();
                 }
-                AddTargetToTask(targetWorkObjectTask, workObject, targetToMove, translation);
+                AddTargetToTask(sourceTask, targetWorkObjectTask, workObject, targetToMove, translation);
             }
         }
 
@@ -1368,7 +1368,7 @@ namespace ValleTia.ElementCommands
 
             RsTarget newTarget = ElementCommandServices.DeepCopyTarget(rsTargetToCopy);
             SetUniqueNameInTask(targetWorkObjectTask, newTarget);
-            AddTargetToTask(targetWorkObjectTask, targetWorkObject, newTarget, translation);
+            AddTargetToTask(sourceTask, targetWorkObjectTask, targetWorkObject, newTarget, translation);
             // Only keep the ConfigStatus for the same task AND keep global.
             if ((translation == InterTaskTranslation.Keep) && (targetWorkObjectTask == sourceTask))
             {
@@ -1576,10 +1576,10 @@ namespace ValleTia.ElementCommands
                 return;
 
             sourceTask.DataDeclarations.Remove(dataToMove);
-            SetUniqueNameInTask(targetTask, dataToMove);
-            targetTask.DataDeclarations.Add(dataToMove);
             List<string> dataNames = new List<string>(1);
             dataNames.Add(dataToMove.Name);
+            SetUniqueNameInTask(targetTask, dataToMove);
+            targetTask.DataDeclarations.Add(dataToMove);
             RemoveReferencingMoveInstructions(sourceTask, dataNames);
         }
 

@@ -182,7 +182,7 @@ namespace ValleTia.ElementCommands
 
 		private static async Task ShowConfigurationsDialog(RsTarget target, RsMoveInstruction? mi)
 		{
-			var dlg = new ConfigurationsDlg();
+			using var dlg = new ConfigurationsDlg();
 			if (await dlg.SetTarget(mi is null ? target : mi))
 				_ = dlg.ShowDialog(UIEnvironment.MainWindow);
 		}

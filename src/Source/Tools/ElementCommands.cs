@@ -463,9 +463,10 @@ namespace ValleTia.ElementCommands
 				{
 					RsMoveInstruction mi = (RsMoveInstruction)selectedObject;
 					RsTask task = (RsTask)mi.Parent.Parent;
-					string toPoint = mi.GetToPointArgument().Value;
-					RsTarget target = task.Targets.First(f => f.Name == toPoint);
-					target.RobTarget.ConfigurationStatus = ConfigurationStatus.Original;
+					string toPoint = mi.GetToPointArgument()?.Value;
+					RsTarget target = task.Targets.FirstOrDefault(f => f.Name == toPoint);
+					if (target != null)
+						target.RobTarget.ConfigurationStatus = ConfigurationStatus.Original;
 				}
 			}
 
@@ -506,7 +507,7 @@ namespace ValleTia.ElementCommands
 
 		private static async Task<bool> ShowConfigurationsDialog(RsTarget target, RsMoveInstruction mi)
 		{
-            ConfigurationsDlg dlg = new ConfigurationsDlg();
+            using ConfigurationsDlg dlg = new ConfigurationsDlg();
             if (await dlg.SetTarget(mi ?? (ABB.Robotics.RobotStudio.ProjectObject)target) &&
                 dlg.ShowDialog(ABB.Robotics.RobotStudio.Environment.UIEnvironment.MainWindow) == DialogResult.Cancel)
 				return false;

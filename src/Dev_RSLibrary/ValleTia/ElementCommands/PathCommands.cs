@@ -120,7 +120,7 @@ namespace ValleTia.ElementCommands
                     pos = declaration.Item1.Frame.GlobalMatrix.Translation;
                 else if(declaration.Item5 != null)
                     pos = ((IGfxObject)declaration.Item5).Gfx.GlobalMatrix.Translation;
-                else return;
+                else continue;
 
                 if(index > 0)
                 {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using ABB.Robotics.RobotStudio;
 using ABB.Robotics.RobotStudio.Environment;
 using ABB.Robotics.RobotStudio.Stations;
@@ -360,7 +361,7 @@ namespace ValleTia.ElementCommands
                 return false;
             }
 
-            SelectNewProcessTemplateDialog dlg = new SelectNewProcessTemplateDialog ( templateList );
+            using SelectNewProcessTemplateDialog dlg = new SelectNewProcessTemplateDialog ( templateList );
             dlg.ShowDialog ( UIEnvironment.MainWindow );
             if ( dlg.DialogResult == System.Windows.Forms.DialogResult.OK )
             {
@@ -424,7 +425,7 @@ namespace ValleTia.ElementCommands
                         {
                             foreach ( RsInstructionParameter param in group.InstructionParameters )
                             {
-                                if ( param.DataType == datatype )
+                                if ( param.DataType == datatype && !matches.Cast<ProcessDefinitionAndTemplatePair>().Any ( p => p.ProcessTemplate == template && p.MotionType == motionType ) )
                                 {
                                     //This process def and process template match.
                                     matches.Add ( new ProcessDefinitionAndTemplatePair ( def, template, motionType ) );

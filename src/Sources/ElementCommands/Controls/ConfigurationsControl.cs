@@ -422,8 +422,9 @@ namespace ValleTia.ElementCommands
 			}
 			else if (mi.GetToJointPosArgument() != null)
 			{
-				return task.FindDataDeclarationFromModuleScope(
-					mi.GetToJointPosArgument().Value, proc.ModuleName) != null;
+				target = task.FindDataDeclarationFromModuleScope(
+					mi.GetToJointPosArgument().Value, proc.ModuleName);
+				return target != null;
 			}
 
 			return false;

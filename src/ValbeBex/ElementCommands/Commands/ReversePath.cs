@@ -152,7 +152,7 @@ namespace ValleTia.ElementCommands
 
             var moveInstructionInfo = new List<MoveInstructionInfo>();
             bool hasToAskAboutActionInstructionsOnNextCCJ = false;
-            int brushNumber = 0;
+            string brushNumber = "0";
             List<RsInstruction> lastActionInstructions = new List<RsInstruction>();
 
             // Loop all instructions
@@ -168,8 +168,8 @@ namespace ValleTia.ElementCommands
                         RsInstructionArgument nBrush = instruction.InstructionArguments.FirstOrDefault((arg) => arg.Name == "BrushNumber");
                         if (nBrush != null)
                         {
-                            int brushTemp = Int32.Parse(nBrush.Value);
-                            nBrush.Value = brushNumber.ToString();
+                            string brushTemp = nBrush.Value;
+                            nBrush.Value = brushNumber;
                             brushNumber = brushTemp;
                         }
                         
@@ -659,7 +659,7 @@ namespace ValleTia.ElementCommands
         private static RsInstructionTemplate GetJointTemplate(RsPathProcedure path)
         {
             RsInstructionTemplate it;
-            foreach (RsMoveInstruction moveInstruction in path.Instructions)
+            foreach (RsMoveInstruction moveInstruction in path.Instructions.OfType<RsMoveInstruction>())
             {
                 it = moveInstruction.GetProcessTemplate().GetTemplate(MotionType.Joint);
                 if (it != null)

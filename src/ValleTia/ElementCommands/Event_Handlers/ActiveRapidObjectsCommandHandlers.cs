@@ -189,7 +189,7 @@ namespace ValleTia.ElementCommands
             if (task.ActiveTool == null)
                 SetDefaultActiveTool(task);
 
-            if (task.ActiveProcessDefinition == null && SetDefaultActiveProcessDefinition(task))
+            if (task.ActiveProcessDefinition != null || SetDefaultActiveProcessDefinition(task))
             {
                 if (task.ActiveProcessDefinition.ActiveProcessTemplate == null)
                     SetDefaultActiveProcessTemplate(task.ActiveProcessDefinition);
