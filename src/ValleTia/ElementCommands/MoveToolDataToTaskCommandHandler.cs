@@ -13,7 +13,7 @@ namespace ValleTia.ElementCommands
     /// <summary>
     /// Class that handles controller menu operations for moving or copying tool data to other tasks.
     /// </summary>
-    public class MovToolDataToTaskCommandHandler
+    public class MoveToolDataToTaskCommandHandler
     {
         public static void Register()
         {

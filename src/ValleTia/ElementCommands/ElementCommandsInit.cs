@@ -20,7 +20,7 @@ namespace ValleTia.ElementCommands
             MoveTargetToWorkobjectCommandHandler.Register();
             MoveTaskContentCommandHandler.Register();
             MoveWorkObjectToTaskCommandHandler.Register();
-            MovToolDataToTaskCommandHandler.Register();
+            MoveToolDataToTaskCommandHandler.Register();
             MovePathToTaskCommandHandler.Register();
             MoveInstructionsToPathCommandHandler.Register();
 
