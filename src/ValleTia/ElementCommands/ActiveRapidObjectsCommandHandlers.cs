@@ -40,16 +40,16 @@ namespace ValleTia.ElementCommands
         public static void Register()
         {
             m_comboTask = (CommandBarComboBox)UIEnvironment.CommandBarControls["ActiveTaskCombo"];
-            m_comboTask.SelectionChanged += new EventHandler(comboboxbox_SelectionChanged);
-            m_comboTask.DropDown += new EventHandler(comboboxbox_DropDown);
+            m_comboTask.SelectionChanged += new EventHandler(combobox_SelectionChanged);
+            m_comboTask.DropDown += new EventHandler(combobox_DropDown);
 
             m_comboWorkObject = (CommandBarComboBox)UIEnvironment.CommandBarControls["ActiveWorkObjectCombo"];
-            m_comboWorkObject.SelectionChanged += new EventHandler(comboboxbox_SelectionChanged);
-            m_comboWorkObject.DropDown += new EventHandler(comboboxbox_DropDown);
+            m_comboWorkObject.SelectionChanged += new EventHandler(combobox_SelectionChanged);
+            m_comboWorkObject.DropDown += new EventHandler(combobox_DropDown);
 
             m_comboTool = (CommandBarComboBox)UIEnvironment.CommandBarControls["ActiveToolCombo"];
-            m_comboTool.SelectionChanged += new EventHandler(comboboxbox_SelectionChanged);
-            m_comboTool.DropDown += new EventHandler(comboboxbox_DropDown);
+            m_comboTool.SelectionChanged += new EventHandler(combobox_SelectionChanged);
+            m_comboTool.DropDown += new EventHandler(combobox_DropDown);
 
             Project.ActiveProjectChanged += new EventHandler(Project_ActiveProjectChanged);
             ProjectObject.ProjectObjectChanged += new ProjectObjectChangedEventHandler(ProjectObject_ProjectObjectChanged);
@@ -397,7 +397,7 @@ namespace ValleTia.ElementCommands
         #endregion
 
         #region Event/Ui handlers
-        static void comboboxbox_SelectionChanged(object sender, EventArgs e)
+        static void combobox_SelectionChanged(object sender, EventArgs e)
         {
             CommandBarComboBox control = (CommandBarComboBox)sender;
             object tag = null;
@@ -453,7 +453,7 @@ namespace ValleTia.ElementCommands
             }
         }
 
-        static void comboboxbox_DropDown(object sender, EventArgs e)
+        static void combobox_DropDown(object sender, EventArgs e)
         {
             CommandBarComboBox control = (CommandBarComboBox)sender;
 
@@ -521,17 +521,17 @@ namespace ValleTia.ElementCommands
         {
             if (m_station != null && m_station.ActiveTask != null)
             {
-                RsWorkObject task = m_station.ActiveTask.ActiveWorkObject;
+                RsWorkObject workObject = m_station.ActiveTask.ActiveWorkObject;
 
-                if (task != null)
+                if (workObject != null)
                 {
                     CommandBarComboBoxItem selectedItem = m_comboWorkObject.SelectedItem;
-                    if (selectedItem == null || task != selectedItem.Tag || task.Name != selectedItem.Text)
+                    if (selectedItem == null || workObject != selectedItem.Tag || workObject.Name != selectedItem.Text)
                     {
                         ProjectObject old = selectedItem != null ? selectedItem.Tag as ProjectObject : null;
 
                         m_comboWorkObject.Items.Clear();
-                        m_comboWorkObject.Items.Add(new CommandBarComboBoxItem(task.Name, task));
+                        m_comboWorkObject.Items.Add(new CommandBarComboBoxItem(workObject.Name, workObject));
                         m_comboWorkObject.SelectedIndex = 0;
                     }
 
@@ -546,17 +546,17 @@ namespace ValleTia.ElementCommands
         {
             if (m_station != null && m_station.ActiveTask != null)
             {
-                RsToolData task = m_station.ActiveTask.ActiveTool;
+                RsToolData toolData = m_station.ActiveTask.ActiveTool;
 
-                if (task != null)
+                if (toolData != null)
                 {
                     CommandBarComboBoxItem selectedItem = m_comboTool.SelectedItem;
-                    if (selectedItem == null || task != selectedItem.Tag || task.Name != selectedItem.Text)
+                    if (selectedItem == null || toolData != selectedItem.Tag || toolData.Name != selectedItem.Text)
                     {
                         ProjectObject old = selectedItem != null ? selectedItem.Tag as ProjectObject : null;
 
                         m_comboTool.Items.Clear();
-                        m_comboTool.Items.Add(new CommandBarComboBoxItem(task.Name, task));
+                        m_comboTool.Items.Add(new CommandBarComboBoxItem(toolData.Name, toolData));
                         m_comboTool.SelectedIndex = 0;
                     }
 

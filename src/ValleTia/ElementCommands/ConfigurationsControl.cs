@@ -597,29 +597,29 @@ namespace ValleTia.ElementCommands
 	/// </summary>
 	class ConfigurationDistance : IComparer
 	{
-		private ConfigurationData m_c0;
+		private ConfigurationData m_reference;
 
 		/// <summary>
 		/// Constructor.
 		/// </summary>
-		/// <param name="c0"></param>
-		public ConfigurationDistance(ConfigurationData c0)
+		/// <param name="reference"></param>
+		public ConfigurationDistance(ConfigurationData reference)
 		{
-			m_c0 = c0;
+			m_reference = reference;
 		}
 
-		internal int dst0(ConfigurationData c)
+		internal int Distance(ConfigurationData c)
 		{
-			int d1 = Math.Abs(m_c0.Cf1 - c.Cf1);
-			int d4 = Math.Abs(m_c0.Cf4 - c.Cf4);
-			int d6 = Math.Abs(m_c0.Cf6 - c.Cf6);
-			int dx = Math.Abs(m_c0.Cfx - c.Cfx);
+			int d1 = Math.Abs(m_reference.Cf1 - c.Cf1);
+			int d4 = Math.Abs(m_reference.Cf4 - c.Cf4);
+			int d6 = Math.Abs(m_reference.Cf6 - c.Cf6);
+			int dx = Math.Abs(m_reference.Cfx - c.Cfx);
 			return dx * 8 * 8 * 8 + d1 * 8 * 8 + d4 * 8 + d6;
 		}
 
 		public int Compare(object x, object y)
 		{
-			return dst0((ConfigurationData)x) - dst0((ConfigurationData)y);
+			return Distance((ConfigurationData)x) - Distance((ConfigurationData)y);
 		}
 	}
 }

@@ -61,13 +61,13 @@ namespace ValleTia.ElementCommands
         // A task can be removed if it lies directly under the station and is not the default task
         private static bool IsTaskDefaultElementsTaskPossibleToRemove(RsTask tsk)
         {
-            Station ActiveStationTmpName = Station.ActiveStation;
-            if (ActiveStationTmpName == null)
+            Station activeStation = Station.ActiveStation;
+            if (activeStation == null)
                 return false;
 
             if (tsk.Parent is Station)	// Task must be child of the station, no UCD or anything like that. This also excludes parents in groups and other racks
             {
-                if (tsk == ActiveStationTmpName.DefaultTask) // Can not be the default task
+                if (tsk == activeStation.DefaultTask) // Can not be the default task
                     return false;
 
                 return true;	// Good to go!
@@ -351,16 +351,16 @@ namespace ValleTia.ElementCommands
         internal static Dictionary<string, RsDataDeclaration> GetSyncRefData(RsTask task, RsInstruction instruction, string moduleName)
         {
             if (task == null) task = instruction.Parent.Parent as RsTask;
-            Dictionary<string, RsDataDeclaration> bList = new Dictionary<string, RsDataDeclaration>();
+            Dictionary<string, RsDataDeclaration> datas = new Dictionary<string, RsDataDeclaration>();
             foreach (KeyValuePair<string, RsInstructionArgument> kv in GetSyncRefArguments(instruction))
             {
                 RsDataDeclaration syncRefData = task.FindDataDeclarationFromModuleScope(kv.Value.Value, moduleName);
                 if (syncRefData != null)
                 {
-                    bList.Add(kv.Key, syncRefData);
+                    datas.Add(kv.Key, syncRefData);
                 }
             }
-            return bList;
+            return datas;
         }
 
         // Find a data declaration with the specified name, return null if no data declaration was found
@@ -694,17 +694,17 @@ namespace ValleTia.ElementCommands
 
         internal static List<string> FindMissingInstructionDescriptions(RsTask sourceTask, RsTask targetTask)
         {
-            Dictionary<string, RsInstructionDescription> d = new Dictionary<string, RsInstructionDescription>();
+            Dictionary<string, RsInstructionDescription> targetDescriptions = new Dictionary<string, RsInstructionDescription>();
             foreach (RsInstructionDescription desc in targetTask.InstructionDescriptions)
             {
-                d.Add(desc.Name, desc);
+                targetDescriptions.Add(desc.Name, desc);
             }
             List<string> names = new List<string>();
             foreach (RsPathProcedure pathProcedure in sourceTask.PathProcedures)
             {
                 foreach (RsInstruction inst in pathProcedure.Instructions)
                 {
-                    if (!d.ContainsKey(inst.Name) && !(inst is RsPathCallInstruction))
+                    if (!targetDescriptions.ContainsKey(inst.Name) && !(inst is RsPathCallInstruction))
                     {
                         names.Add(inst.Name);
                     }
@@ -715,12 +715,12 @@ namespace ValleTia.ElementCommands
 
         internal static List<string> FindMissingInstructionDescriptions(List<string> sourceDescriptions, RsTask targetTask)
         {
-            List<string> c = new List<string>();
+            List<string> targetNames = new List<string>();
             foreach (RsInstructionDescription desc in targetTask.InstructionDescriptions)
             {
-                c.Add(desc.Name);
+                targetNames.Add(desc.Name);
             }
-            return Difference<string>(sourceDescriptions, c);
+            return Difference<string>(sourceDescriptions, targetNames);
         }
 
         internal static GeometricArguments GetGeometricArguments(RsMoveInstruction moveInstruction)
@@ -738,12 +738,12 @@ namespace ValleTia.ElementCommands
 
         internal static Dictionary<string, RsInstructionArgument> GetSyncRefArguments(RsInstruction instruction)
         {
-            Dictionary<string, RsInstructionArgument> bList = new Dictionary<string, RsInstructionArgument>();
+            Dictionary<string, RsInstructionArgument> arguments = new Dictionary<string, RsInstructionArgument>();
             foreach (RsInstructionParameter p in ProcessTemplateServices.GetSyncRefDataParameters(instruction))
             {
-                bList.Add(p.Name, instruction.InstructionArguments[p.Name]);
+                arguments.Add(p.Name, instruction.InstructionArguments[p.Name]);
             }
-            return bList;
+            return arguments;
         }
 
         internal static void SetGeometricArguments(RsMoveInstruction moveInstruction, GeometricData data)
@@ -900,8 +900,8 @@ namespace ValleTia.ElementCommands
 
         public static RsPathProcedure CreatePath(RsTask task)
         {
-            Station ActiveStationTmpName = Station.ActiveStation;
-            if (ActiveStationTmpName == null)
+            Station activeStation = Station.ActiveStation;
+            if (activeStation == null)
                 return null;
             string pathName = string.Empty;
             ElementNameServices nameServices = new ElementNameServices();
@@ -935,8 +935,8 @@ namespace ValleTia.ElementCommands
         public static RsTarget CreateTargetRelativeReferenceSystem(RsWorkObject workObject, Matrix4 currentReferenceSystem,
             RsRobTarget robTarget, string targetName, RsTarget referenceTarget, bool useReferenceObject)
         {
-            Station ActiveStationTmpName = Station.ActiveStation;
-            if (ActiveStationTmpName == null)
+            Station activeStation = Station.ActiveStation;
+            if (activeStation == null)
                 return null;
             RsTask task = workObject.Parent as RsTask;
             Matrix4 wObjGlobal = workObject.ObjectFrame.GlobalMatrix;
@@ -964,7 +964,7 @@ namespace ValleTia.ElementCommands
             RsMoveInstruction newMi = null;
             if (jtgt == null) return null;
 
-            Station ActiveStationTmpName = Station.ActiveStation;
+            Station activeStation = Station.ActiveStation;
             RsTask task = jtgt.Parent as RsTask;
             RsProcessDefinition procDef = task.ActiveProcessDefinition;
             if (procDef != null)
@@ -989,8 +989,8 @@ namespace ValleTia.ElementCommands
 
         public static RsMoveInstruction CreateMoveInstruction(RsWorkObject workObject, RsTarget target, RsToolData tool, MotionType motionType)
         {
-            Station ActiveStationTmpName = Station.ActiveStation;
-            if (ActiveStationTmpName == null)
+            Station activeStation = Station.ActiveStation;
+            if (activeStation == null)
                 return null;
 
             RsTask task = workObject.Parent as RsTask;
@@ -1059,8 +1059,8 @@ namespace ValleTia.ElementCommands
         /// </summary>
         public static RsMoveInstruction CreateCircularMoveInstruction(RsWorkObject workObject, RsTarget cirTarget, RsTarget toTarget, RsToolData tool)
         {
-            Station ActiveStationTmpName = Station.ActiveStation;
-            if (ActiveStationTmpName == null)
+            Station activeStation = Station.ActiveStation;
+            if (activeStation == null)
                 return null;
 
             RsTask task = workObject.Parent as RsTask;
@@ -1183,7 +1183,7 @@ namespace ValleTia.ElementCommands
         /// <param name="tcprobot">The robot mechanism.</param>
         /// <param name="convertFromSIToRapidData">True to convert the angle from radians to degrees.</param>
         /// <returns>The values. If the values could not be determined, all axes have the "not used" value.</returns>
-        public static ExternalAxisValues GetIntergratedUnitsJointValues(Mechanism tcprobot, bool convertFromSIToRapidData)
+        public static ExternalAxisValues GetIntegratedUnitsJointValues(Mechanism tcprobot, bool convertFromSIToRapidData)
         {
             ExternalAxisValues eaxVal = new ExternalAxisValues();
 
@@ -1195,9 +1195,9 @@ namespace ValleTia.ElementCommands
 
             // Get the station related postion of the joint.
             Matrix4 armbase, armplane;
-            double angle, manipurability;
+            double angle, manipulability;
             int config;
-            if (ControllerHelper.GetArmPlaneInfo(tcprobot, out armbase, out armplane, out angle, out manipurability, out config))
+            if (ControllerHelper.GetArmPlaneInfo(tcprobot, out armbase, out armplane, out angle, out manipulability, out config))
             {
                 eaxVal.Eax_a = convertFromSIToRapidData ? ABB.Robotics.Math.Globals.RadToDeg(angle) : angle;
             }

@@ -21,7 +21,7 @@ namespace ValleTia.ElementCommands
 
         private Dictionary<string, List<RsInstruction>> Build(RsTask task)
         {
-            Dictionary<string, List<RsInstruction>> t2i = new Dictionary<string, List<RsInstruction>>();
+            Dictionary<string, List<RsInstruction>> valueToInstructions = new Dictionary<string, List<RsInstruction>>();
 
             //Loop over path procedures
             foreach (RsPathProcedure path in task.PathProcedures)
@@ -38,31 +38,31 @@ namespace ValleTia.ElementCommands
                             if (string.IsNullOrEmpty(val)) continue;
 
                             List<RsInstruction> instructions;
-                            if (!t2i.TryGetValue(val, out instructions))
+                            if (!valueToInstructions.TryGetValue(val, out instructions))
                             {
                                 instructions = new List<RsInstruction>();
-                                t2i.Add(val, instructions);
+                                valueToInstructions.Add(val, instructions);
                             }
                             instructions.Add(instr);
                         }
                     }
                 }
             }
-            return t2i;
+            return valueToInstructions;
         }
 
         /// <returns>Never returns null</returns>
         public List<RsInstruction> GetInstructions(RsTask task, string value)
         {
-            Dictionary<string, List<RsInstruction>> t2i;
-            if (!m_argValueToInstructions.TryGetValue(task, out t2i))
+            Dictionary<string, List<RsInstruction>> valueToInstructions;
+            if (!m_argValueToInstructions.TryGetValue(task, out valueToInstructions))
             {
-                t2i = Build(task);
-                m_argValueToInstructions.Add(task, t2i);
+                valueToInstructions = Build(task);
+                m_argValueToInstructions.Add(task, valueToInstructions);
             }
 
             List<RsInstruction> instructions;
-            t2i.TryGetValue(value, out instructions);
+            valueToInstructions.TryGetValue(value, out instructions);
 
             if (instructions == null)
             {

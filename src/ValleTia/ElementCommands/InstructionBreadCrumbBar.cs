@@ -61,12 +61,12 @@ namespace ValleTia.ElementCommands
             {
                 if (_station != null)
                 {
-                    _station.ActiveTaskChanged -= new ProjectObjectPropertyChangedEventHandler(m_station_ActiveTaskChanged);
+                    _station.ActiveTaskChanged -= new ProjectObjectPropertyChangedEventHandler(station_ActiveTaskChanged);
                 }
                 _station = st;
                 if (_station != null)
                 {
-                    _station.ActiveTaskChanged += new ProjectObjectPropertyChangedEventHandler(m_station_ActiveTaskChanged);
+                    _station.ActiveTaskChanged += new ProjectObjectPropertyChangedEventHandler(station_ActiveTaskChanged);
                 }
                 _needRebuild = true;
             }
@@ -96,8 +96,8 @@ namespace ValleTia.ElementCommands
                 }
 
                 RsTask task = _station.ActiveTask;
-                RsProcessDefinition proddef = task?.ActiveProcessDefinition;
-                if (proddef == null)
+                RsProcessDefinition processDefinition = task?.ActiveProcessDefinition;
+                if (processDefinition == null)
                 {
                     return;
                 }
@@ -115,20 +115,20 @@ namespace ValleTia.ElementCommands
                     }
                 }
 
-                CommandBarPopup ipopu = BuildInstructionPopup();
-                CommandBar.Controls.Add(ipopu);
+                CommandBarPopup instructionPopup = BuildInstructionPopup();
+                CommandBar.Controls.Add(instructionPopup);
 
-                RsProcessTemplate curProdTemp = proddef.ActiveProcessTemplate;
-                RsInstructionTemplate curIstrTempl = curProdTemp.GetTemplate(curProdTemp.ActiveMotionType);
-                string mioName = proddef.GetMoveInstructionDescriptionName(curProdTemp.ActiveMotionType);
-                RsInstructionDescription idesc = task.InstructionDescriptions[mioName];
+                RsProcessTemplate currentProcessTemplate = processDefinition.ActiveProcessTemplate;
+                RsInstructionTemplate currentInstructionTemplate = currentProcessTemplate.GetTemplate(currentProcessTemplate.ActiveMotionType);
+                string moveInstructionName = processDefinition.GetMoveInstructionDescriptionName(currentProcessTemplate.ActiveMotionType);
+                RsInstructionDescription instructionDescription = task.InstructionDescriptions[moveInstructionName];
 
                 bool firstToolData = false;
                 bool firstWObjData = false;
 
-                foreach (RsInstructionArgument arg in curIstrTempl.InstructionArguments)
+                foreach (RsInstructionArgument arg in currentInstructionTemplate.InstructionArguments)
                 {
-                    RsInstructionParameter par = idesc.FindInstructionParameter(arg.Name);
+                    RsInstructionParameter par = instructionDescription.FindInstructionParameter(arg.Name);
 
 
                     if (par.DataType == "wobjdata" && !firstWObjData)
@@ -232,21 +232,21 @@ namespace ValleTia.ElementCommands
                                         }
                                         else
                                         {
-                                            List<string> someList = new List<string>(datalist);
-                                            someList.Sort(UIServices.NaturalOrderSort);
+                                            List<string> dataNames = new List<string>(datalist);
+                                            dataNames.Sort(UIServices.NaturalOrderSort);
 
                                             CommandBarPopup p = new CommandBarPopup(null, currentValue);
                                             p.Enabled = CommandBarPopupEnableMode.Always;
                                             p.Controls.Add(new CommandBarHeader(par.Name));
 
-                                            foreach (string dname in someList)
+                                            foreach (string dname in dataNames)
                                             {
                                                 CommandBarButton b = AddMenuButton(p, dname, currentValue, null);
                                                 b.Tag = dname;
                                                 b.ExecuteCommand += delegate (object sender2, ExecuteCommandEventArgs e2)
                                                 {
                                                     string value = (sender2 as CommandBarButton).Tag as string;
-                                                    curIstrTempl.InstructionArguments[par.Name].Value = value;
+                                                    currentInstructionTemplate.InstructionArguments[par.Name].Value = value;
                                                 };
 
                                             }
@@ -280,29 +280,29 @@ namespace ValleTia.ElementCommands
             res.Controls.Add(new CommandBarHeader(ElementCommands.InstructionTemplate));
 
             RsTask task = _station.ActiveTask;
-            foreach (RsProcessDefinition prodef in task.ProcessDefinitions)
+            foreach (RsProcessDefinition processDefinition in task.ProcessDefinitions)
             {
-                if (prodef.Attributes.ContainsAttributeKey("Private") && Convert.ToBoolean(prodef.Attributes["Private"]))
+                if (processDefinition.Attributes.ContainsAttributeKey("Private") && Convert.ToBoolean(processDefinition.Attributes["Private"]))
                 {
                     continue;
                 }
 
 
-                foreach (RsProcessTemplate prodtem in prodef.ProcessTemplates)
+                foreach (RsProcessTemplate processTemplate in processDefinition.ProcessTemplates)
                 {
                     MotionType[] mtypes = new MotionType[] { MotionType.Joint, MotionType.Linear };
                     foreach (MotionType mtype in mtypes)
                     {
-                        RsInstructionTemplate template = prodtem.GetTemplate(mtype);
+                        RsInstructionTemplate template = processTemplate.GetTemplate(mtype);
                         if (template == null)
                         {
                             continue;
                         }
                         // Add a radio button row
-                        string name = prodef.GetMoveInstructionDescriptionName(mtype);
-                        string caption = name + " (" + prodef.Name + " : " + prodtem.Name + ")";
+                        string name = processDefinition.GetMoveInstructionDescriptionName(mtype);
+                        string caption = name + " (" + processDefinition.Name + " : " + processTemplate.Name + ")";
 
-                        ProcessDefinitionAndTemplatePair pair = new ProcessDefinitionAndTemplatePair(prodef, prodtem, mtype);
+                        ProcessDefinitionAndTemplatePair pair = new ProcessDefinitionAndTemplatePair(processDefinition, processTemplate, mtype);
                         CommandBarButton childButton = new CommandBarButton(null, caption);
                         childButton.DefaultEnabled = true;
                         childButton.Tag = pair;
@@ -314,12 +314,12 @@ namespace ValleTia.ElementCommands
                             task.ActiveProcessDefinition.ActiveProcessTemplate = mypair.ProcessTemplate;
                             task.ActiveProcessDefinition.ActiveProcessTemplate.ActiveMotionType = mypair.MotionType;
                         };
-                        if (prodef == task.ActiveProcessDefinition)
+                        if (processDefinition == task.ActiveProcessDefinition)
                         {
-                            RsProcessTemplate atpro = task.ActiveProcessDefinition.ActiveProcessTemplate;
-                            if (prodtem == atpro)
+                            RsProcessTemplate activeTemplate = task.ActiveProcessDefinition.ActiveProcessTemplate;
+                            if (processTemplate == activeTemplate)
                             {
-                                if (atpro.ActiveMotionType == mtype)
+                                if (activeTemplate.ActiveMotionType == mtype)
                                 {
                                     childButton.DefaultChecked = true;
                                     res.Caption = name;
@@ -363,7 +363,7 @@ namespace ValleTia.ElementCommands
 
 
 
-        void m_station_ActiveTaskChanged(object sender, ProjectObjectPropertyChangedEventArgs e)
+        void station_ActiveTaskChanged(object sender, ProjectObjectPropertyChangedEventArgs e)
         {
             _needRebuild = true;
         }

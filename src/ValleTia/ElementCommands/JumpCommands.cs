@@ -32,7 +32,7 @@ namespace ValleTia.ElementCommands
 			if (station is null || Selection.SelectedObjects.SingleSelectedObject is null)
 				return;
 
-			var mv = Selection.SelectedObjects.SingleSelectedObject as RsMoveInstruction;
+			var moveInstruction = Selection.SelectedObjects.SingleSelectedObject as RsMoveInstruction;
 			var target = Selection.SelectedObjects.SingleSelectedObject as RsTarget;
 			var jointtarget = Selection.SelectedObjects.SingleSelectedObject as RsJointTarget;
 			RsTask? task = null;
@@ -49,18 +49,18 @@ namespace ValleTia.ElementCommands
 					return;
 				task = target.Parent as RsTask;
 			}
-			else if (mv is not null)
+			else if (moveInstruction is not null)
 			{
 				if (e.Id != "JumpToMoveInstruction")
 					return;
-				task = mv.Parent.Parent as RsTask;
+				task = moveInstruction.Parent.Parent as RsTask;
 			}
 
 			if (task is null)
 				return;
 
-			var system = task.Parent as RsIrc5Controller;
-			e.Enabled = system is not null && system.SystemState == SystemState.ControllerDataEstablished;
+			var controller = task.Parent as RsIrc5Controller;
+			e.Enabled = controller is not null && controller.SystemState == SystemState.ControllerDataEstablished;
 		}
 
 		private static void JumpTo_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
@@ -165,8 +165,8 @@ namespace ValleTia.ElementCommands
 					}
 					else if (robtarget.ConfigurationStatus > 0)
 					{
-						var dataDeclaration = robtarget.ConfigurationData;
-						Logger.AddMessage(new LogMessage(string.Format(ElementCommands.JUMP_FAILED_CONFIGURATION_NOT_VALID, dataDeclaration.Cf1, dataDeclaration.Cf4, dataDeclaration.Cf6, dataDeclaration.Cfx), LogMessageSeverity.Warning));
+						var configuration = robtarget.ConfigurationData;
+						Logger.AddMessage(new LogMessage(string.Format(ElementCommands.JUMP_FAILED_CONFIGURATION_NOT_VALID, configuration.Cf1, configuration.Cf4, configuration.Cf6, configuration.Cfx), LogMessageSeverity.Warning));
 						await ShowConfigurationsDialog(target, moveInstruction);
 					}
 					else

@@ -206,7 +206,7 @@ namespace ValleTia.ElementCommands
 
 			//If IRB data exist and this mechanism is active then set integrated units joint values!
 			if (task.Mechanism.MultiAxisRobot)
-				robTarget.SetExternalAxes(ElementCommandServices.GetIntergratedUnitsJointValues(task.Mechanism, true), false);
+				robTarget.SetExternalAxes(ElementCommandServices.GetIntegratedUnitsJointValues(task.Mechanism, true), false);
 
 			robTarget.ConfigurationStatus = ConfigurationStatus.Standard;
 

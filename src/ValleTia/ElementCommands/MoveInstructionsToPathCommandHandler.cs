@@ -61,7 +61,7 @@ namespace ValleTia.ElementCommands
                 return;
 
             int moveCount = 0;
-            List<string> vidNames = new List<string>();
+            List<string> instructionNames = new List<string>();
             bool hasMove = false;
             RsTask sourceTask = null;
             foreach (RsInstruction instruction in instructions)
@@ -69,7 +69,7 @@ namespace ValleTia.ElementCommands
                 if (instruction is RsPathCallInstruction)
                     continue;
 
-                vidNames.Add(instruction.Name);
+                instructionNames.Add(instruction.Name);
                 if (!hasMove)
                     hasMove = instruction is RsMoveInstruction;
                 if (sourceTask == null)
@@ -77,7 +77,7 @@ namespace ValleTia.ElementCommands
             }
 
             string commandCaption = copy ? ElementCommands.CMD_COPY_INSTRUCTION_TO_PATH : ElementCommands.CMD_MOVE_INSTRUCTION_TO_PATH;
-            List<string> missingNames = ElementCommandServices.FindMissingInstructionDescriptions(vidNames, targetTask);
+            List<string> missingNames = ElementCommandServices.FindMissingInstructionDescriptions(instructionNames, targetTask);
             if (missingNames.Count > 0)
             {
                 MessageBox.Show(ElementCommands.DESCRIPTION_MISSING_IN_DESTINATION_TASK, commandCaption, MessageBoxButtons.OK);
@@ -117,15 +117,15 @@ namespace ValleTia.ElementCommands
                         instructionBefore = source;
                     }
 
-                    string sourceTaskName = parents[inst].ModuleName;
-                    string targetTaskName = ((RsPathProcedure)source.Parent).ModuleName;
+                    string sourceModuleName = parents[inst].ModuleName;
+                    string targetModuleName = ((RsPathProcedure)source.Parent).ModuleName;
 
                     RsMoveInstruction move = source as RsMoveInstruction;
                     if (move != null)
                     {
-                        ElementCommandServices.GeometricData moveGeometricData = ElementCommandServices.GetGeometricData(sourceTask, inst as RsMoveInstruction, sourceTaskName);
+                        ElementCommandServices.GeometricData moveGeometricData = ElementCommandServices.GetGeometricData(sourceTask, inst as RsMoveInstruction, sourceModuleName);
                         ElementCommandServices.GeometricData newGeometricData = ElementCommandServices.CopyGeometricData(sourceTask, targetTask, moveDataReferenceMap,
-                            moveGeometricData, translation, policy, ref dataPolicy, targetTaskName);
+                            moveGeometricData, translation, policy, ref dataPolicy, targetModuleName);
 
                         ElementCommandServices.SetGeometricArguments(move, newGeometricData);
                     }
@@ -133,9 +133,9 @@ namespace ValleTia.ElementCommands
                     RsActionInstruction actionInst = source as RsActionInstruction;
                     if (actionInst != null)
                     {
-                        Dictionary<string, RsDataDeclaration> syncRefData = ElementCommandServices.GetSyncRefData(sourceTask, actionInst, sourceTaskName);
+                        Dictionary<string, RsDataDeclaration> syncRefData = ElementCommandServices.GetSyncRefData(sourceTask, actionInst, sourceModuleName);
                         Dictionary<string, RsDataDeclaration> newSyncRefData = ElementCommandServices.CopySyncRefData(syncRefData, moveDataReferenceMap,
-                            targetTask, policy, ref dataPolicy, targetTaskName);
+                            targetTask, policy, ref dataPolicy, targetModuleName);
                         ElementCommandServices.SetSyncRefDataArguments(actionInst, newSyncRefData);
                     }
                 }

@@ -40,37 +40,37 @@ namespace ValleTia.ElementCommands
             bool hasMove = false;
 
             Dictionary<string, object> toolDataReferenceMap = new Dictionary<string, object>();
-            List<string> vidNames = new List<string>();
+            List<string> instructionNames = new List<string>();
             foreach (RsPathProcedure sourcePath in sourcePaths)
             {
                 foreach (RsInstruction inst in sourcePath.Instructions)
                 {
                     if (inst is RsPathCallInstruction)
                         continue;
-                    vidNames.Add(inst.Name);
+                    instructionNames.Add(inst.Name);
                     if (!hasMove)
                         hasMove = inst is RsMoveInstruction;
                 }
             }
 
             string commandCaption = copy ? ElementCommands.CMD_COPY_PATH_TO_TASK : ElementCommands.CMD_MOVE_PATH_TO_TASK;
-            List<string> missingNames = ElementCommandServices.FindMissingInstructionDescriptions(vidNames, targetTask);
+            List<string> missingNames = ElementCommandServices.FindMissingInstructionDescriptions(instructionNames, targetTask);
             if (missingNames.Count > 0)
             {
                 MessageBox.Show(ElementCommands.DESCRIPTION_MISSING_IN_DESTINATION_TASK, commandCaption, MessageBoxButtons.OK);
                 return;
             }
 
-            ElementCommandServices.CopyDataPolicy msgPolicy;
+            ElementCommandServices.CopyDataPolicy copyPolicy;
             InterTaskTranslation translation;
-            MoveInstructionsToPathCommandHandler.DecideReferencingDataCopyPolicy(sourceTask, targetTask, copy, hasMove, commandCaption, out msgPolicy, out translation);
+            MoveInstructionsToPathCommandHandler.DecideReferencingDataCopyPolicy(sourceTask, targetTask, copy, hasMove, commandCaption, out copyPolicy, out translation);
 
-            ElementCommandServices.DataExistsPolicy askPolicy = ElementCommandServices.DataExistsPolicy.Ask;
+            ElementCommandServices.DataExistsPolicy existsPolicy = ElementCommandServices.DataExistsPolicy.Ask;
 
             Project.UndoContext.CurrentUndoStepName = commandCaption;
             try
             {
-                Dictionary<object, object> tPositionReferenceMap = new Dictionary<object, object>();
+                Dictionary<object, object> copiedReferencedData = new Dictionary<object, object>();
 
                 foreach (RsPathProcedure path in sourcePaths)
                 {
@@ -86,17 +86,17 @@ namespace ValleTia.ElementCommands
                         movedPath = path;
                     }
 
-                    if (msgPolicy != ElementCommandServices.CopyDataPolicy.NoData)
+                    if (copyPolicy != ElementCommandServices.CopyDataPolicy.NoData)
                     {
-                        ElementCommandServices.CopyReferencingData(sourceTask, path, movedPath, translation, msgPolicy,
-                            ref askPolicy, tPositionReferenceMap);
+                        ElementCommandServices.CopyReferencingData(sourceTask, path, movedPath, translation, copyPolicy,
+                            ref existsPolicy, copiedReferencedData);
                     }
 
                     string message = string.Format(copy ? ElementCommands.PATH_COPIED_TO_TASK : ElementCommands.PATH_MOVED_TO_TASK,
                         path.Name, MoveElementServices.GetFullTaskDisplayName(targetTask));
                     Logger.AddMessage(new LogMessage(message, LogMessageSeverity.Information));
 
-                    switch(msgPolicy)
+                    switch(copyPolicy)
                     {
                         case ElementCommandServices.CopyDataPolicy.AllData:
                             message = string.Format(

@@ -37,7 +37,7 @@ namespace ValleTia.ElementCommands
             try
             {
                 DialogResult dr = DialogResult.None;
-                InterTaskTranslation movetype = InterTaskTranslation.keep;
+                InterTaskTranslation translation = InterTaskTranslation.keep;
                 bool wasUsingDifferentMechModel = false;
                 foreach (RsTarget target in targetsToMove)
                 {
@@ -49,18 +49,18 @@ namespace ValleTia.ElementCommands
                             dr = MessageBox.Show(ElementCommands.REPOS_QUESTION,
                                                             ElementCommands.REPOS_TITLE, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                         }
-                        movetype = DialogResult.Yes == dr ? InterTaskTranslation.intask : InterTaskTranslation.keep;
+                        translation = DialogResult.Yes == dr ? InterTaskTranslation.intask : InterTaskTranslation.keep;
                     }
 
                     RsTask origTask = target.Parent as RsTask;
                     RsTask destTask = targetWorkobject.Parent as RsTask;
                     if (copy)
                     {
-                        ElementCommandServices.CopyTargetToWobj(target, targetWorkobject, movetype);
+                        ElementCommandServices.CopyTargetToWobj(target, targetWorkobject, translation);
                     }
                     else
                     {
-                        ElementCommandServices.MoveTargetToWobj(target, targetWorkobject, movetype);
+                        ElementCommandServices.MoveTargetToWobj(target, targetWorkobject, translation);
                     }
                     if (origTask != destTask && !wasUsingDifferentMechModel)
                     {

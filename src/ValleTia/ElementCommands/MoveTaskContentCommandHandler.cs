@@ -44,8 +44,8 @@ namespace ValleTia.ElementCommands
                 return;
             }
 
-            RsTask destTask = SelectedObjects.SingleSelectedObject as RsTask;
-            if (destTask == null)
+            RsTask sourceTask = SelectedObjects.SingleSelectedObject as RsTask;
+            if (sourceTask == null)
             {
                 return;
             }
@@ -54,7 +54,7 @@ namespace ValleTia.ElementCommands
 
             foreach (var task in tasks)
             {
-                if (task != destTask && ElementCommandServices.IsTaskMoreOrLessEmpty(task))
+                if (task != sourceTask && ElementCommandServices.IsTaskMoreOrLessEmpty(task))
                 {
                     string path = task.Mechanism != null ? task.Mechanism.Name : string.Empty;
                     e.AddItem(path + "/" + task.Name, task);
@@ -65,18 +65,18 @@ namespace ValleTia.ElementCommands
         private static void cmdCopyMoveTaskContent_ExecuteCommand(object sender, CommandGroupExecuteCommandEventArgs e)
         {
             Station station = Station.ActiveStation;
-            RsTask sourceTask = e.Tag as RsTask;
+            RsTask destTask = e.Tag as RsTask;
             if (station == null)
             {
                 return;
             }
-            if (sourceTask == null)
+            if (destTask == null)
             {
                 return;
             }
 
-            RsTask destTask = SelectedObjects.SingleSelectedObject as RsTask;
-            if (destTask == null)
+            RsTask sourceTask = SelectedObjects.SingleSelectedObject as RsTask;
+            if (sourceTask == null)
             {
                 return;
             }
@@ -96,7 +96,7 @@ namespace ValleTia.ElementCommands
 
             string title = copy ? ElementCommands.CMD_COPY_TASK_CONTENT : ElementCommands.CMD_MOVE_TASK_CONTENT;
 
-            List<string> missingInstructionDescriptions = ElementCommandServices.FindMissingInstructionDescriptions(destTask, sourceTask);
+            List<string> missingInstructionDescriptions = ElementCommandServices.FindMissingInstructionDescriptions(sourceTask, destTask);
             if (missingInstructionDescriptions.Count > 0)
             {
                 DialogResult missingInstructionResult = MessageBox.Show(ElementCommands.MOVE_TASKDATA_INSTRUCTIONDESCRIPTIONS_MISSING, title, MessageBoxButtons.OK);
@@ -106,42 +106,42 @@ namespace ValleTia.ElementCommands
             UndoContext.CurrentUndoStepName = title;
             try
             {
-                InterTaskTranslation movetype = InterTaskTranslation.keep;
+                InterTaskTranslation translation = InterTaskTranslation.keep;
 
                 string taskControllerName;
-                RsIrc5Controller taskController = destTask.Parent as RsIrc5Controller;
+                RsIrc5Controller taskController = sourceTask.Parent as RsIrc5Controller;
                 if (taskController != null)
                 {
                     taskControllerName = Path.GetFileName(taskController.SystemPath);
                 }
                 else
                 {
-                    taskControllerName = destTask.Parent.Name;
+                    taskControllerName = sourceTask.Parent.Name;
                 }
-                string question = string.Format(ElementCommands.MOVE_TASKDATA_QUESTION_REPOSITION_TOOLWOBJ, taskControllerName, destTask.Name);
+                string question = string.Format(ElementCommands.MOVE_TASKDATA_QUESTION_REPOSITION_TOOLWOBJ, taskControllerName, sourceTask.Name);
                 DialogResult repositionToolsWobjsResult = MessageBox.Show(question, title, MessageBoxButtons.YesNo);
                 if (repositionToolsWobjsResult == DialogResult.Yes)
                 {
-                    movetype = InterTaskTranslation.wobj;
+                    translation = InterTaskTranslation.wobj;
                 }
 
                 if (copy)
                 {
-                    ElementServices.CopyTaskContent(destTask, sourceTask, movetype);
+                    ElementServices.CopyTaskContent(sourceTask, destTask, translation);
                 }
                 else
                 {
-                    ElementServices.MoveTaskContent(destTask, sourceTask, movetype);
+                    ElementServices.MoveTaskContent(sourceTask, destTask, translation);
                 }
-                string message = string.Format(copy ? ElementCommands.TASK_CONTENT_COPIED : ElementCommands.TASK_CONTENT_MOVED, destTask.Name, sourceTask.Name);
+                string message = string.Format(copy ? ElementCommands.TASK_CONTENT_COPIED : ElementCommands.TASK_CONTENT_MOVED, sourceTask.Name, destTask.Name);
                 Logger.AddMessage(new LogMessage(message, LogMessageSeverity.Information));
 
-                if (!MoveElementServices.CheckIfSameMechanismModel(destTask, sourceTask))
+                if (!MoveElementServices.CheckIfSameMechanismModel(sourceTask, destTask))
                 {
                     Logger.AddMessage(new LogMessage(ElementCommands.MOVE_TASKDATA_DIFFERENT_MECHMODEL, LogMessageSeverity.Warning));
                 }
 
-                if (movetype != InterTaskTranslation.wobj)
+                if (translation != InterTaskTranslation.wobj)
                 {
                     message = copy ? ElementCommands.COPY_TASKDATA_WORKOBJECT_BF_CHANGED : ElementCommands.MOVE_TASKDATA_WORKOBJECT_BF_CHANGED;
                     Logger.AddMessage(new LogMessage(message, LogMessageSeverity.Warning));

@@ -32,28 +32,28 @@ namespace ValleTia.ElementCommands
             UndoContext.CurrentUndoStepName = title;
             try
             {
-                InterTaskTranslation movetype = InterTaskTranslation.keep;
+                InterTaskTranslation translation = InterTaskTranslation.keep;
                 bool wasOrIsFixed;
                 ElementCommandServices.IsFixedToolOrWobj(workobjectToMoveOrCopy, out wasOrIsFixed);
                 if (wasOrIsFixed)
                 {
                     string question = ElementCommands.MOVE_TASKDATA_QUESTION_REPOSITION_WOBJ;
                     DialogResult repositionWobjResult = MessageBox.Show(question, title, MessageBoxButtons.YesNo);
-                    movetype = repositionWobjResult == DialogResult.Yes ? InterTaskTranslation.wobj : InterTaskTranslation.keep;
+                    translation = repositionWobjResult == DialogResult.Yes ? InterTaskTranslation.wobj : InterTaskTranslation.keep;
                 }
                 else
                 {
                     // Not fixed
-                    movetype = InterTaskTranslation.intask;
+                    translation = InterTaskTranslation.intask;
                 }
 
                 if (copy)
                 {
-                    ElementCommandServices.CopyWorkobjectToTask(workobjectToMoveOrCopy, targetTask, movetype, true);
+                    ElementCommandServices.CopyWorkobjectToTask(workobjectToMoveOrCopy, targetTask, translation, true);
                 }
                 else
                 {
-                    ElementCommandServices.MoveWorkobjectToTask(workobjectToMoveOrCopy, targetTask, movetype);
+                    ElementCommandServices.MoveWorkobjectToTask(workobjectToMoveOrCopy, targetTask, translation);
                 }
                 Logger.AddMessage(new LogMessage(
                     string.Format(copy ? ElementCommands.WOBJ_COPIED_TO_TASK : ElementCommands.WOBJ_MOVED_TO_TASK,

@@ -66,9 +66,9 @@ namespace ValleTia.ElementCommands
         {
             IEnumerable<RsPathProcedure> paths = SelectedObjects.OfType<RsPathProcedure>();
 
-            foreach (RsPathProcedure target in paths)
+            foreach (RsPathProcedure path in paths)
             {
-                ReduceZones(target);
+                ReduceZones(path);
             }
         }
 
@@ -148,8 +148,8 @@ namespace ValleTia.ElementCommands
                 if (declaration.Item2 / 1000.0 > zoneMax)
                 {
                     KeyValuePair<double, string> kvp = zoneToValue.LastOrDefault(z => z.Key < zoneMax);
-                    string target = kvp.Value != null ? kvp.Value : zoneToValue.First().Value; // only take first or default if needed (i.e. no limit exists)
-                    PathInformationHelper.SetZoneArgument(task, moveInstr[index], target);
+                    string zoneName = kvp.Value != null ? kvp.Value : zoneToValue.First().Value; // only take first or default if needed (i.e. no limit exists)
+                    PathInformationHelper.SetZoneArgument(task, moveInstr[index], zoneName);
                     modifiedInstructions.Add(moveInstr[index].DisplayName);
                 }
             }

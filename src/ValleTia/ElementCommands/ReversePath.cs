@@ -95,14 +95,14 @@ namespace ValleTia.ElementCommands
 
                 Logger.AddMessage(new LogMessage(ElementCommands.REVERSE_PATH_LOGGER_SUCCESS));
             }
-            catch (CommonException ex1)
+            catch (CommonException ex)
             {
                 Project.UndoContext.CancelUndoStep(CancelUndoStepType.Rollback);
 
                 bool logMessage = true;
                 string error = null;
 
-                switch (ex1.Message)
+                switch (ex.Message)
                 {
                     case "Error JointTarget":
                         error = ElementCommands.REVERSE_PATH_JOINT_TARGET_ERROR;
@@ -111,7 +111,7 @@ namespace ValleTia.ElementCommands
                         error = ElementCommands.REVERSE_PATH_JOINT_TARGET_ERROR;
                         break;
                     case "Did not find the Zone name":
-                        error = string.Format(ElementCommands.ERROR_NO_ZONE, ex1.Parameter);
+                        error = string.Format(ElementCommands.ERROR_NO_ZONE, ex.Parameter);
                         break;
                     case "No action instruction removal":
                         Logger.AddMessage(new LogMessage(ElementCommands.REVERSE_PATH_ABORTED, LogMessageSeverity.Information));
@@ -386,12 +386,12 @@ namespace ValleTia.ElementCommands
                 {
                     // Add joint targets.
                     string workObjectName = "wobj0";
-                    string jointTargetMame = MakeVirtualJointTarget(nextInstruction.JointTarget, task, path.ModuleName, workObjectName, nextInstruction.Tool);
+                    string jointTargetName = MakeVirtualJointTarget(nextInstruction.JointTarget, task, path.ModuleName, workObjectName, nextInstruction.Tool);
 
-                    if (jointTargetMame.Length > 0)
+                    if (jointTargetName.Length > 0)
                     {
                         // Set JointTarget argument 
-                        toPoint.Value = jointTargetMame;
+                        toPoint.Value = jointTargetName;
 
                         // Set WObj argument
                         moveInstruction.GetWObjArgument().Value = workObjectName;
@@ -585,12 +585,12 @@ namespace ValleTia.ElementCommands
                 ShellTaskDialog.ShowErrorMessage(string.Format(ElementCommands.REVERSE_PATH_NO_VC, task.Name));
                 return "";
             }
-            RsDataDeclaration dataDclaration = task.FindDataDeclarationFromModuleScope(jointTarget, moduleName);
-            if (dataDclaration == null)
+            RsDataDeclaration dataDeclaration = task.FindDataDeclarationFromModuleScope(jointTarget, moduleName);
+            if (dataDeclaration == null)
             {
                 return "";
             }
-            RsJointTarget sjointTarget = dataDclaration as RsJointTarget;
+            RsJointTarget sjointTarget = dataDeclaration as RsJointTarget;
             if (sjointTarget == null)
             {
                 return "";
@@ -607,13 +607,13 @@ namespace ValleTia.ElementCommands
                 ShellTaskDialog.ShowErrorMessage(string.Format(ElementCommands.REVERSE_PATH_OUTSIDE_LIMITS, jointTarget));
                 return "";
             }
-            dataDclaration = task.FindDataDeclarationFromModuleScope(tool, moduleName);
-            if (dataDclaration == null)
+            dataDeclaration = task.FindDataDeclarationFromModuleScope(tool, moduleName);
+            if (dataDeclaration == null)
             {
                 return "";
             }
 
-            RsToolData toolData = dataDclaration as RsToolData;
+            RsToolData toolData = dataDeclaration as RsToolData;
             if (toolData == null)
             {
                 return "";
@@ -625,10 +625,10 @@ namespace ValleTia.ElementCommands
             string name = ElementCommands.REVERSE_PATH_VRT_NAME;
 
             ElementNameServices names = new ElementNameServices();
-            bool _changes = false;
-            name = names.UpdateTargetName(name, out _changes);
+            bool validTargetName = false;
+            name = names.UpdateTargetName(name, out validTargetName);
 
-            if (_changes == false)
+            if (validTargetName == false)
             {
                 return "";
             }
@@ -640,12 +640,12 @@ namespace ValleTia.ElementCommands
 
             targetPoint.ConfigurationData = configuration;
             task.DataDeclarations.Add(targetPoint);
-            dataDclaration = task.FindDataDeclarationFromModuleScope(wobj, moduleName);
-            if (dataDclaration == null)
+            dataDeclaration = task.FindDataDeclarationFromModuleScope(wobj, moduleName);
+            if (dataDeclaration == null)
             {
                 return "";
             }
-            RsWorkObject workObject = dataDclaration as RsWorkObject;
+            RsWorkObject workObject = dataDeclaration as RsWorkObject;
             if (workObject == null)
             {
                 return "";

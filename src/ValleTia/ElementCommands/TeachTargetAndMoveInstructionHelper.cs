@@ -64,9 +64,9 @@ namespace ValleTia.ElementCommands
 
             if (!justJointTarget)
             {
-                RsMoveInstruction moveIntr = ElementCommandServices.CreateMoveInstruction(jointTarget);
-                path.Instructions.Add(moveIntr);
-                ElementCommandServices.AddInstructionArgumentsToMoveInstruction(moveIntr, wobj, tool);
+                RsMoveInstruction moveInstruction = ElementCommandServices.CreateMoveInstruction(jointTarget);
+                path.Instructions.Add(moveInstruction);
+                ElementCommandServices.AddInstructionArgumentsToMoveInstruction(moveInstruction, wobj, tool);
 
                 Logger.AddMessage(new LogMessage(String.Format("{0} ({1}), {2}", ElementCommands.JOINTTARGET_AND_MOVEINSTRUCTION_CREATED, jointTarget.Name, strExtAxisMessage)));
             }
@@ -152,7 +152,7 @@ namespace ValleTia.ElementCommands
                 robTarget.SetExternalAxes(ElementCommandServices.GetExternalAxisValues(task, workObject), true);
 
             if (task.Mechanism.MultiAxisRobot)
-                robTarget.SetExternalAxes(ElementCommandServices.GetIntergratedUnitsJointValues(task.Mechanism, true), false);
+                robTarget.SetExternalAxes(ElementCommandServices.GetIntegratedUnitsJointValues(task.Mechanism, true), false);
 
             robTarget.ConfigurationStatus = ConfigurationStatus.Current;
 
@@ -168,8 +168,8 @@ namespace ValleTia.ElementCommands
 
             if (!justTarget)
             {
-                RsMoveInstruction moveIntr = ElementCommandServices.CreateMoveInstruction(workObject, target, tool, MotionType.Joint);
-                path.Instructions.Add(moveIntr);
+                RsMoveInstruction moveInstruction = ElementCommandServices.CreateMoveInstruction(workObject, target, tool, MotionType.Joint);
+                path.Instructions.Add(moveInstruction);
 
                 Logger.AddMessage(new LogMessage(String.Format("{0} ({1}), {2}, {3}", ElementCommands.TARGET_AND_MOVEINSTRUCTION_CREATED, target.Name, strExtAxisMessage, strConfigMessage)));
             }

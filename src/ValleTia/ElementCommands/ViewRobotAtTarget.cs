@@ -72,8 +72,8 @@ namespace ValleTia.ElementCommands
                     UIEnvironment.Idle += Application_Idle;
 
                     //Find the active 3D view so that we can active it when the notification is clicked
-                    DocumentWindow dwToActive = UIEnvironment.Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.GetType().Name == "GraphicWindow");
-                    UIEnvironment.ShowNotificationArea(Images.Information, ElementCommands.ViewRobotAtTargetActive, _notificationMenu, ViewRobotAtTargetID, dwToActive);
+                    DocumentWindow graphicWindow = UIEnvironment.Windows.OfType<DocumentWindow>().FirstOrDefault(w => w.GetType().Name == "GraphicWindow");
+                    UIEnvironment.ShowNotificationArea(Images.Information, ElementCommands.ViewRobotAtTargetActive, _notificationMenu, ViewRobotAtTargetID, graphicWindow);
                 }
                 else
                 {
@@ -151,25 +151,25 @@ namespace ValleTia.ElementCommands
         /// </summary>
         private static void ProjectObject_ProjectObjectChanged(object sender, ProjectObjectChangedEventArgs e)
         {
-            ProjectObject eChanged = e.ChangedObject;
+            ProjectObject changed = e.ChangedObject;
             bool updateTarget = false;
             switch (e.ChangeType)
             {
                 case ProjectObjectChangeType.Attribute:
-                    updateTarget = eChanged is RsTarget || eChanged is RsRobTarget ||
-                                   eChanged is RsWorkObject || eChanged is RsToolData ||
-                                   eChanged is Mechanism || eChanged is RsJointTarget ||
-                                   eChanged is ConveyorObject;
+                    updateTarget = changed is RsTarget || changed is RsRobTarget ||
+                                   changed is RsWorkObject || changed is RsToolData ||
+                                   changed is Mechanism || changed is RsJointTarget ||
+                                   changed is ConveyorObject;
                     break;
                 case ProjectObjectChangeType.ChildModified:
-                    updateTarget = eChanged is RsRobTarget;
+                    updateTarget = changed is RsRobTarget;
                     break;
             }
 
-            if (updateTarget && !_movedObjects.Contains(eChanged))
-                _movedObjects.Add(eChanged);
+            if (updateTarget && !_movedObjects.Contains(changed))
+                _movedObjects.Add(changed);
 
-            if (eChanged == _currentTarget && e.ChangeType == ProjectObjectChangeType.Deleted)
+            if (changed == _currentTarget && e.ChangeType == ProjectObjectChangeType.Deleted)
                 _currentTarget = null;
         }
 
@@ -229,14 +229,14 @@ namespace ValleTia.ElementCommands
 
             if (_currentTarget is RsMoveInstruction)
             {
-                RsMoveInstruction intr = _currentTarget as RsMoveInstruction;
-                task = intr.Parent.Parent as RsTask;
-                RsInstructionArgument wobjArg = intr.GetWObjArgument();
-                RsInstructionArgument jointArg = intr.GetToJointPosArgument();
-                RsInstructionArgument targetArg = intr.GetToPointArgument();
-                RsInstructionArgument toolArg = intr.GetToolArgument();
+                RsMoveInstruction moveInstruction = _currentTarget as RsMoveInstruction;
+                task = moveInstruction.Parent.Parent as RsTask;
+                RsInstructionArgument wobjArg = moveInstruction.GetWObjArgument();
+                RsInstructionArgument jointArg = moveInstruction.GetToJointPosArgument();
+                RsInstructionArgument targetArg = moveInstruction.GetToPointArgument();
+                RsInstructionArgument toolArg = moveInstruction.GetToolArgument();
 
-                string savedModuleName = (intr.Parent as RsPathProcedure).ModuleName;
+                string savedModuleName = (moveInstruction.Parent as RsPathProcedure).ModuleName;
 
                 if (targetArg != null)
                 {
@@ -246,10 +246,10 @@ namespace ValleTia.ElementCommands
 
                     if (wobj != null && robTarget != null)
                     {
-                        RsTarget[] target1 = task.FindTargets(wobj, robTarget);
-                        if (target1.Length != 0)
+                        RsTarget[] targets = task.FindTargets(wobj, robTarget);
+                        if (targets.Length != 0)
                         {
-                            target = target1[0];
+                            target = targets[0];
                             RsDataDeclaration toolData = task.FindDataDeclarationFromModuleScope(toolArg != null ? toolArg.Value : "tool0", savedModuleName);
                             if (toolData != null)
                                 tool = toolData as RsToolData;

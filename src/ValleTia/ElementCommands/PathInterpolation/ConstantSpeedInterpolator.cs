@@ -26,8 +26,8 @@ namespace ValleTia.ElementCommands.PathInterpolation
       List<RsMoveInstruction> instrList = pathproc.Instructions.OfType<RsMoveInstruction>().ToList();
       int start = instrList.IndexOf(first);
       int end = instrList.IndexOf(last);
-      double eax_2 = first.GetEax(eax);
-      double eax_3 = last.GetEax(eax);
+      double firstEax = first.GetEax(eax);
+      double lastEax = last.GetEax(eax);
       List<double> distList = new List<double>();
       distList.Add(0);
       for (int x = start + 1; x <= end; x++)
@@ -40,7 +40,7 @@ namespace ValleTia.ElementCommands.PathInterpolation
       for (int x = start + 1; x < end; x++)
       {
         double distSpan = distList.Last();
-        double newEax = eax_2 + (eax_3 - eax_2) * distList[x - start] / distSpan;
+        double newEax = firstEax + (lastEax - firstEax) * distList[x - start] / distSpan;
         if (instrList[x].ToRobTarget() != null)
         {
           instrList[x].SetEax(eax, newEax);
