@@ -205,8 +205,6 @@ namespace ValleTia.ElementCommands
             if (station == null)
                 return;
 
-            ArrayList groups = new ArrayList();
-
             m_comboTask.Items.Clear();
 
             int index = -1;
@@ -401,7 +399,6 @@ namespace ValleTia.ElementCommands
         {
             CommandBarComboBox control = (CommandBarComboBox)sender;
             object tag = null;
-            ProjectObject old = null;
 
             if (control.SelectedItem != null)
                 tag = control.SelectedItem.Tag;
@@ -422,7 +419,6 @@ namespace ValleTia.ElementCommands
                         {
                             if (station.ActiveTask != tag)
                             {
-                                old = station.ActiveTask;
                                 station.ActiveTask = (RsTask)tag;
                             }
                         }
@@ -431,7 +427,6 @@ namespace ValleTia.ElementCommands
                         {
                             if (station.ActiveTask.ActiveWorkObject != tag)
                             {
-                                old = station.ActiveTask.ActiveWorkObject;
                                 station.ActiveTask.ActiveWorkObject = (RsWorkObject)tag;
                             }
                         }
@@ -440,7 +435,6 @@ namespace ValleTia.ElementCommands
                         {
                             if (station.ActiveTask.ActiveTool != tag)
                             {
-                                old = station.ActiveTask.ActiveTool;
                                 station.ActiveTask.ActiveTool = (RsToolData)tag;
                             }
                         }
@@ -503,8 +497,6 @@ namespace ValleTia.ElementCommands
                             parentName = "Default";
                         }
 
-                        ProjectObject old = selectedItem != null ? selectedItem.Tag as ProjectObject : null;
-
                         m_comboTask.Items.Clear();
                         m_comboTask.Items.Add(new CommandBarComboBoxItem(task.Name + "(" + parentName + ")", task));
                         m_comboTask.SelectedIndex = 0;
@@ -528,8 +520,6 @@ namespace ValleTia.ElementCommands
                     CommandBarComboBoxItem selectedItem = m_comboWorkObject.SelectedItem;
                     if (selectedItem == null || workObject != selectedItem.Tag || workObject.Name != selectedItem.Text)
                     {
-                        ProjectObject old = selectedItem != null ? selectedItem.Tag as ProjectObject : null;
-
                         m_comboWorkObject.Items.Clear();
                         m_comboWorkObject.Items.Add(new CommandBarComboBoxItem(workObject.Name, workObject));
                         m_comboWorkObject.SelectedIndex = 0;
@@ -553,8 +543,6 @@ namespace ValleTia.ElementCommands
                     CommandBarComboBoxItem selectedItem = m_comboTool.SelectedItem;
                     if (selectedItem == null || toolData != selectedItem.Tag || toolData.Name != selectedItem.Text)
                     {
-                        ProjectObject old = selectedItem != null ? selectedItem.Tag as ProjectObject : null;
-
                         m_comboTool.Items.Clear();
                         m_comboTool.Items.Add(new CommandBarComboBoxItem(toolData.Name, toolData));
                         m_comboTool.SelectedIndex = 0;

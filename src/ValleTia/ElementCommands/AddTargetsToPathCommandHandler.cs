@@ -35,10 +35,6 @@ namespace ValleTia.ElementCommands
 			{
 				return;
 			}
-			if (pathproc == null)
-			{
-				return;
-			}
 
 			bool cancel = false;
 			int count = 0;

@@ -329,8 +329,7 @@ namespace ValleTia.ElementCommands
 				Cursor.Current = Cursors.WaitCursor;
 				textBox2.Text = "";
 				bool addLeadingTurns = this.checkBoxAddTurns.Checked;
-				ConfigurationData[] c = await m_Mechanism.GetAllConfigurationsAsync(m_Target, m_Tool, addLeadingTurns);
-				arr = c;
+				arr = await m_Mechanism.GetAllConfigurationsAsync(m_Target, m_Tool, addLeadingTurns);
 				if (0 == arr.Length)
 				{
 					// No configurations: Make sure we cannot set a current linear configuration...
@@ -502,13 +501,11 @@ namespace ValleTia.ElementCommands
 						{
 							try
 							{
-								double[] c = await m_Mechanism.CalculateInverseKinematicsAsync((RsTarget)target, tool, true);
-								jv = c;
+								jv = await m_Mechanism.CalculateInverseKinematicsAsync((RsTarget)target, tool, true);
 								if (null == jv)
 								{
 									// Only try another config if the requested one could not be calculated
-									c = await m_Mechanism.CalculateInverseKinematicsAsync((RsTarget)target, tool, false);
-									jv = c;
+									jv = await m_Mechanism.CalculateInverseKinematicsAsync((RsTarget)target, tool, false);
 								}
 							}
 							catch (Exception)

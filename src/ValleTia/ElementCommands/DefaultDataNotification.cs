@@ -14,9 +14,9 @@ namespace ValleTia.ElementCommands
         {
             if (string.IsNullOrEmpty(defaultDataName)) throw new ArgumentException();
 
-            string text = string.Format(ElementCommands.NOTIFY_DEFAULT_DATA_NOT_RECOMMENDED, (object)defaultDataName);
+            string text = string.Format(ElementCommands.NOTIFY_DEFAULT_DATA_NOT_RECOMMENDED, defaultDataName);
 
-            MessageBoxExButtons result = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.OK, SystemIcons.Information,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
@@ -38,7 +38,7 @@ namespace ValleTia.ElementCommands
 
             string text = string.Format(ElementCommands.NOTIFY_DEFAULT_DATAS_NOT_RECOMMENDED, defaultDataName, defaultDataName2);
 
-            MessageBoxExButtons result = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.OK, SystemIcons.Information,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
@@ -48,15 +48,13 @@ namespace ValleTia.ElementCommands
         {
             if (string.IsNullOrEmpty(defaultDataName)) throw new ArgumentException();
 
-            string text = string.Format(ElementCommands.NOTIFY_DEFAULT_DATA_NOT_RECOMMENDED, (object)defaultDataName);
+            string text = string.Format(ElementCommands.NOTIFY_DEFAULT_DATA_NOT_RECOMMENDED, defaultDataName);
             text += string.Format("{0}{1}", Environment.NewLine, ElementCommands.QUESTION_CONTINUE_WITH_OPERATION);
 
-            MessageBoxExButtons result = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.YesNo, SystemIcons.Information,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
-
-            return result;
         }
 
         public static MessageBoxExButtons DefaultDataNotRecommendedContinue(string caption, string defaultDataName, string defaultDataName2,
@@ -72,12 +70,10 @@ namespace ValleTia.ElementCommands
                 defaultDataName2);
             text += string.Format("{0}{1}", Environment.NewLine, ElementCommands.QUESTION_CONTINUE_WITH_OPERATION);
 
-            MessageBoxExButtons result = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.YesNo, SystemIcons.Information,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
-
-            return result;
         }
 
         public static bool IsSuspended(string id)
@@ -95,12 +91,10 @@ namespace ValleTia.ElementCommands
                 defaultDataName);
             text += string.Format("{0}{1}", Environment.NewLine, ElementCommands.QUESTION_CONTINUE_WITH_OPERATION);
 
-            MessageBoxExButtons newResult = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.YesNoCancel, SystemIcons.Question,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
-
-            return newResult;
         }
 
         public static MessageBoxExButtons NewInstructionWithDefaultData(string caption, string instructionSourceName,
@@ -118,12 +112,10 @@ namespace ValleTia.ElementCommands
                 defaultDataName, defaultDataName2);
             text += string.Format("{0}{1}", Environment.NewLine, ElementCommands.QUESTION_CONTINUE_WITH_OPERATION);
 
-            MessageBoxExButtons newResult = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.YesNoCancel, SystemIcons.Question,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
-
-            return newResult;
         }
 
         public static void Suspend(string id, bool add)
@@ -149,22 +141,18 @@ namespace ValleTia.ElementCommands
 
             string text = string.Format(ElementCommands.QUESTION_USE_DEFAULT_SYNC_LOCATION, newValue, defaultValue);
 
-            MessageBoxExButtons newResult = MessageBoxEx.Show(UIEnvironment.MainWindow, text,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow, text,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.YesNo, SystemIcons.Information,
                 ElementCommands.DONT_SHOW_ABOUT_THIS_AGAIN, ref dontCheckAgain);
-
-            return newResult;
         }
 
         public static MessageBoxExButtons QuestionContinueOperation(string caption)
         {
-            MessageBoxExButtons newResult = MessageBoxEx.Show(UIEnvironment.MainWindow,
+            return MessageBoxEx.Show(UIEnvironment.MainWindow,
                 ElementCommands.QUESTION_CONTINUE_WITH_OPERATION,
                 string.IsNullOrEmpty(caption) ? AppConfiguration.ApplicationName : caption,
                 MessageBoxExButtons.OKCancel, SystemIcons.Warning);
-
-            return newResult;
         }
     }
 }

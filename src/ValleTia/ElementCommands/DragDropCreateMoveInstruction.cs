@@ -43,7 +43,7 @@ namespace ValleTia.ElementCommands
                 if (task.ActiveTool == null || string.Compare(task.ActiveTool.Name, "tool0", true) == 0)
                 {
                     bool dontShowAgain = false;
-                    MessageBoxExButtons msgResult = Notifications.NewInstructionWithDefaultData(null, (tgt as ProjectObject).Name, "tool0",  
+                    MessageBoxExButtons msgResult = Notifications.NewInstructionWithDefaultData(null, tgt.Name, "tool0",  
                                                                                                                    ref dontShowAgain);
                     if (dontShowAgain)
                         Options.SetValue("RobotStudio", "Rapid.NotificationDefaultDataUsage", false);
@@ -110,7 +110,7 @@ namespace ValleTia.ElementCommands
                 throw new Exception("Failed to create moveinstruction");
             }
 
-            RsTask task = (jtgt as ProjectObject).Parent as RsTask;
+            RsTask task = jtgt.Parent as RsTask;
 
             // Effectors: We generate data, we have to check before adding
             if (checkToolAndWobjData)
@@ -126,7 +126,7 @@ namespace ValleTia.ElementCommands
                 if (tooldataname.Length > 0 || wobjdataname.Length > 0)
                 {
                     bool dontShowAgain = false;
-                    MessageBoxExButtons msgResult = Notifications.NewInstructionWithDefaultData(null, (jtgt as ProjectObject).Name, tooldataname, wobjdataname, ref dontShowAgain);
+                    MessageBoxExButtons msgResult = Notifications.NewInstructionWithDefaultData(null, jtgt.Name, tooldataname, wobjdataname, ref dontShowAgain);
 
                     if (dontShowAgain)
                         Options.SetValue("RobotStudio", "Rapid.NotificationDefaultDataUsage", false);
@@ -172,7 +172,7 @@ namespace ValleTia.ElementCommands
             // Check target
             if (tempinstr != null)
             {
-                pathproc = (tempinstr as ProjectObject).Parent as RsPathProcedure;
+                pathproc = tempinstr.Parent as RsPathProcedure;
             }
             else if (pathproc == null)
             {

@@ -78,7 +78,6 @@ namespace ValleTia.ElementCommands
 
         private static RsJointTarget CopyJointTargetToTask(RsJointTarget jointTargetToCopy, RsTask targetTask)
         {
-            RsTask sourceTask = jointTargetToCopy.Parent as RsTask;
             RsJointTarget newJointTarget = jointTargetToCopy.Copy() as RsJointTarget;
             SetUniqueNameInTask(targetTask, newJointTarget);
             targetTask.DataDeclarations.Add(newJointTarget);
@@ -105,7 +104,6 @@ namespace ValleTia.ElementCommands
 
         internal static RsDataDeclaration CopyGenericData(RsDataDeclaration dataToCopy, RsTask targetTask)
         {
-            RsTask sourceTask = dataToCopy.Parent as RsTask;
             RsDataDeclaration copy = dataToCopy.Copy() as RsDataDeclaration;
 
             SetUniqueNameInTask(targetTask, copy);
@@ -160,7 +158,7 @@ namespace ValleTia.ElementCommands
             // since at least two arguments might try to renamed to the same name; one at a time
             for (int nameTry = 0; (nameTry < 100) && (candidateName.Length <= 16); nameTry++)
             {
-                candidateName = NamingManager.GetUniqueNameFromBaseName(rapidObject.Name, rapidObject.GetType(), task as ProjectObject);
+                candidateName = NamingManager.GetUniqueNameFromBaseName(rapidObject.Name, rapidObject.GetType(), task);
                 //Find a new name. Something appropriate to the type and and that is not already
                 //in use in the new task. If we find something we update the name and return.
                 if (task.IsValidRapidNameInTaskScope(candidateName))
@@ -182,7 +180,6 @@ namespace ValleTia.ElementCommands
 
         private static void GetToolOrWorkobjectTransform(ProjectObject data, out Transform transform, out Matrix4 matGlobal)
         {
-            transform = null;
             matGlobal = Matrix4.Identity;
             RsWorkObject wobj = data as RsWorkObject;
             RsToolData tool = data as RsToolData;
@@ -192,10 +189,9 @@ namespace ValleTia.ElementCommands
 
         private static Matrix4 GetToolOrWorkobjectGlobal(ProjectObject data)
         {
-            Transform transform = null;
             RsWorkObject wobj = data as RsWorkObject;
             RsToolData tool = data as RsToolData;
-            transform = wobj != null ? wobj.UserFrame : tool != null ? tool.Frame : null;
+            Transform transform = wobj != null ? wobj.UserFrame : tool != null ? tool.Frame : null;
             return transform == null ? Matrix4.Identity : transform.GlobalMatrix;
         }
 
@@ -438,7 +434,7 @@ namespace ValleTia.ElementCommands
             if (targetTask == null) targetTask = sourceTask;
             GeometricData targetData = new GeometricData();
             object copiedVersion;
-            bool GlobalDataAlwaysNew = (policy == CopyDataPolicy.NoData) ? false : true;
+            bool GlobalDataAlwaysNew = policy != CopyDataPolicy.NoData;
 
             if (sourceData.wobj != null)
             {
@@ -925,11 +921,7 @@ namespace ValleTia.ElementCommands
         }
         public static RsTarget CreateTarget(RsWorkObject workObject, RsRobTarget robTarget, string targetName)
         {
-            Matrix4 identity;
-            identity = new Matrix4();
-            identity = Matrix4.Identity;
-            
-            return ElementCommandServices.CreateTargetRelativeReferenceSystem(workObject, identity, robTarget, targetName, null, false);
+            return CreateTargetRelativeReferenceSystem(workObject, Matrix4.Identity, robTarget, targetName, null, false);
         }
 
         public static RsTarget CreateTargetRelativeReferenceSystem(RsWorkObject workObject, Matrix4 currentReferenceSystem,
@@ -964,7 +956,6 @@ namespace ValleTia.ElementCommands
             RsMoveInstruction newMi = null;
             if (jtgt == null) return null;
 
-            Station activeStation = Station.ActiveStation;
             RsTask task = jtgt.Parent as RsTask;
             RsProcessDefinition procDef = task.ActiveProcessDefinition;
             if (procDef != null)
@@ -1506,11 +1497,7 @@ namespace ValleTia.ElementCommands
 
         public static void RemoveToolData(RsToolData toolDataToRemove)
         {
-            RsTask task;
-
-            ProjectObject toolDataProjObjParent = toolDataToRemove.Parent;
-
-            task = toolDataProjObjParent as RsTask;
+            RsTask task = toolDataToRemove.Parent as RsTask;
 
             task.DataDeclarations.Remove(toolDataToRemove);
 

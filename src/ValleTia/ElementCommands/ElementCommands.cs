@@ -39,7 +39,6 @@ namespace ValleTia.ElementCommands
 		// Converts the target to a regular workobject
 		private static void ConvertTargetToWorkobject_ExecuteCommand(object sender, ABB.Robotics.RobotStudio.Environment.ExecuteCommandEventArgs e)
 		{
-			Station station = Station.ActiveStation;
 			RsTarget target = ABB.Robotics.RobotStudio.Selection.SelectedObjects.SingleSelectedObject as RsTarget;
 			ABB.Robotics.RobotStudio.Environment.CommandBarControl commandBar = ABB.Robotics.RobotStudio.Environment.CommandBarButton.FromID(e.Id);
 			string undoCaption = commandBar.Caption;
@@ -67,7 +66,7 @@ namespace ValleTia.ElementCommands
 					ABB.Robotics.RobotStudio.Selection.SelectedObjects.Clear();
 					ABB.Robotics.RobotStudio.Selection.SelectedObjects.Add(workObject);
 					RsTask task = (RsTask)workObject.Parent;
-					task.ActiveWorkObject = (RsWorkObject)workObject;
+					task.ActiveWorkObject = workObject;
 
 				}
 				else
@@ -124,7 +123,7 @@ namespace ValleTia.ElementCommands
 					severity = LogMessageSeverity.Information;
 					ABB.Robotics.RobotStudio.Selection.SelectedObjects.Clear();
 					ABB.Robotics.RobotStudio.Selection.SelectedObjects.Add(workObject);
-					task.ActiveWorkObject = (RsWorkObject)workObject;
+					task.ActiveWorkObject = workObject;
 				}
 				else
 				{

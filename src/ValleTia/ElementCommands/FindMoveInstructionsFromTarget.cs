@@ -37,11 +37,9 @@ namespace ValleTia.ElementCommands
         /// <param name="e">Event arguments</param>
         static void cmd_ExecuteCommand(object sender, ExecuteCommandEventArgs e)
         {
-            Station station = Station.ActiveStation;
-
             RsTarget target = (RsTarget)SelectedObjects.SingleSelectedObject;
 
-            List<RsMoveInstruction> moveInstructions = ((RsDataDeclaration)target.RobTarget).GetReferencingInstructions().OfType<RsMoveInstruction>().ToList();
+            List<RsMoveInstruction> moveInstructions = target.RobTarget.GetReferencingInstructions().OfType<RsMoveInstruction>().ToList();
 
             SelectedObjects.Clear();
 

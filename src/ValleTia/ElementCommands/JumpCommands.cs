@@ -148,7 +148,7 @@ namespace ValleTia.ElementCommands
 
 			bool checkconfig = (bool)Options.GetValue("RobotStudio", "Mechanism.JumpCheckConfig");
 
-			if (robtarget.ConfigurationStatus > 0 || !checkconfig)
+			if (robtarget.ConfigurationStatus > ConfigurationStatus.None || !checkconfig)
 				try
 				{
 					bool result;
@@ -163,7 +163,7 @@ namespace ValleTia.ElementCommands
 					{
 						robtarget.ConfigurationStatus = ConfigurationStatus.Standard;
 					}
-					else if (robtarget.ConfigurationStatus > 0)
+					else if (robtarget.ConfigurationStatus > ConfigurationStatus.None)
 					{
 						var configuration = robtarget.ConfigurationData;
 						Logger.AddMessage(new LogMessage(string.Format(ElementCommands.JUMP_FAILED_CONFIGURATION_NOT_VALID, configuration.Cf1, configuration.Cf4, configuration.Cf6, configuration.Cfx), LogMessageSeverity.Warning));

@@ -94,7 +94,6 @@ namespace ValleTia.ElementCommands
             try
             {
                 Dictionary<object, object> moveDataReferenceMap = new Dictionary<object, object>();
-                Dictionary<string, object> toolDataReferenceMap = new Dictionary<string, object>();
 
                 foreach (RsInstruction inst in instructions)
                 {

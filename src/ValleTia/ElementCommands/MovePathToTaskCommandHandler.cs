@@ -39,7 +39,6 @@ namespace ValleTia.ElementCommands
         {
             bool hasMove = false;
 
-            Dictionary<string, object> toolDataReferenceMap = new Dictionary<string, object>();
             List<string> instructionNames = new List<string>();
             foreach (RsPathProcedure sourcePath in sourcePaths)
             {

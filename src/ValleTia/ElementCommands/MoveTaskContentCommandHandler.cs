@@ -99,7 +99,7 @@ namespace ValleTia.ElementCommands
             List<string> missingInstructionDescriptions = ElementCommandServices.FindMissingInstructionDescriptions(sourceTask, destTask);
             if (missingInstructionDescriptions.Count > 0)
             {
-                DialogResult missingInstructionResult = MessageBox.Show(ElementCommands.MOVE_TASKDATA_INSTRUCTIONDESCRIPTIONS_MISSING, title, MessageBoxButtons.OK);
+                MessageBox.Show(ElementCommands.MOVE_TASKDATA_INSTRUCTIONDESCRIPTIONS_MISSING, title, MessageBoxButtons.OK);
                 return;
             }
 

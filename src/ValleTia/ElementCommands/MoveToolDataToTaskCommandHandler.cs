@@ -141,7 +141,7 @@ namespace ValleTia.ElementCommands
             List<RsTask> tasksToDisplay = MoveElementServices.GetTasksFromStationAndControllers(station, true);
             foreach (RsTask task in tasksToDisplay)
             {
-                if ((object)task != (object)tooldataToMove.Parent)
+                if (task != tooldataToMove.Parent)
                 {
                     e.AddItem(MoveElementServices.GetFullTaskDisplayName(task), task);
                 }

@@ -597,8 +597,7 @@ namespace ValleTia.ElementCommands
             }
 
             RobotAxisValues axisValues = sjointTarget.GetRobotAxes(true);
-            double[] axisData;
-            axisData = axisValues.GetAxisValues();
+            double[] axisData = axisValues.GetAxisValues();
 
             ForwardKinematicsResult pos;
             ABB.Robotics.Math.Matrix4 frameTarget = task.Mechanism.CalculateForwardKinematics(axisData, out pos);

@@ -161,7 +161,7 @@ namespace ValleTia.ElementCommands
             else
                 strExtAxisMessage = ElementCommands.NOT_STORED_EXTAX_VALUES;
 
-            if (robTarget.ConfigurationStatus > 0)
+            if (robTarget.ConfigurationStatus > ConfigurationStatus.None)
                 strConfigMessage = ElementCommands.STORED_ROBOT_CONFIG;
             else
                 strConfigMessage = ElementCommands.NOT_STORED_ROBOT_CONFIG;

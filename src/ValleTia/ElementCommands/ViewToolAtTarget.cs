@@ -46,7 +46,7 @@ namespace ValleTia.ElementCommands
 			if (m_ToolAtTarget != null)
 			{
 				if (e.SelectionObject is RsTarget || e.SelectionObject is RsMoveInstruction || e.SelectionObject is RsJointTarget)
-					AddTool((ProjectObject)(object)e.SelectionObject);
+					AddTool((ProjectObject)e.SelectionObject);
 			}
 		}
 
